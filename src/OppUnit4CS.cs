@@ -1,0 +1,401 @@
+using UnityEngine;
+
+/// <summary>
+/// Defender like OppUnit1CS but faster sideways and without a slide tackle.
+/// </summary>
+public class OppUnit4CS : UnitRALNONO
+{
+	public const float LAY_POS_Y = 0.5f;
+
+	private const float NOMAL_VELOCITY_DOWN_Z = -0.001f;
+
+	private const float NOMAL_VELOCITY_X = 6f;
+
+	private const float NEAR_MARKING_DIST = 5f;
+
+	private const float DEFAULT_ROTATE_SPEED = 10f;
+
+	private const float CATCH_RANGE = 0.6f;
+
+	private const string C_RUN = "C_run";
+
+	private const string C_STAND = "C_Anim";
+
+	private const string C_LEFT_MOVE = "C_leftRun";
+
+	private const string C_RIGHT_MOVE = "C_rightRun";
+
+	private Animator _anim;
+
+	private float _distXWithB;
+
+	private float _blockOffsetX;
+
+	private float _slidingSpeed;
+
+	private Vector3 _behaviorStartMoveVelocity;
+
+	private bool _disableToCatchBall;
+
+	private Vector3 _originPos;
+
+	private UnitRALNONO.U_AnimationType _currentAnim;
+
+	private void Awake()
+	{
+		_itsT = base.transform;
+		Rigidbody component = GetComponent<Rigidbody>();
+		if (component)
+		{
+			_itsR = component;
+			component = null;
+		}
+		_anim = GetComponent<Animator>();
+	}
+
+	private void FixedUpdate()
+	{
+		_moveVelocity.y = 0f;
+		_itsR.velocity = _moveVelocity;
+	}
+
+	private void Behave()
+	{
+		if (_currentBehaviour == UnitRALNONO.BehaviourType.Reseting)
+		{
+			BehaveReseting();
+			return;
+		}
+		switch (_currentBehaviour)
+		{
+		case UnitRALNONO.BehaviourType.None:
+			return;
+		}
+		Vector3 currentPos = BallSCS.instance.currentPos;
+		Vector3 position = _itsT.position;
+		float z = MMSCS.instance.GetGoalLinePos().z;
+		if (BallSCS.currentState == BallStateType.OutLined)
+		{
+			StopMoving();
+			if (_currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+			{
+				_anim.Play("C_Anim");
+				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+			}
+		}
+		else if (BehaveAttemptCatch(currentPos, position))
+		{
+			BallSCS.instance.DoOwnBall(_groupId, _unitId);
+			if (_currentAnim != UnitRALNONO.U_AnimationType.Sliding && _currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+			{
+				_anim.Play("C_Anim");
+				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+			}
+		}
+		else
+		{
+			if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingDownward || _currentBehaviour == UnitRALNONO.BehaviourType.RotatingUpward)
+			{
+				BehaveRotating();
+			}
+			Behave_IFGoaled();
+			if (_currentBehaviour == UnitRALNONO.BehaviourType.Default)
+			{
+				if (position.z < currentPos.z && _cachedForward.z < 1f)
+				{
+					_currentBehaviour = UnitRALNONO.BehaviourType.RotatingUpward;
+					ResetAnimation();
+					return;
+				}
+				if (position.z >= currentPos.z && _cachedForward.z > -1f)
+				{
+					_currentBehaviour = UnitRALNONO.BehaviourType.RotatingDownward;
+					ResetAnimation();
+					return;
+				}
+				if (BallSCS.currentState == BallStateType.PlayerUnitOwned)
+				{
+					Behave_Blocking(currentPos, position);
+					ResetAnimation();
+				}
+				else
+				{
+					if (BallSCS.currentState == BallStateType.Free)
+					{
+						BehaveRunForBall(position, currentPos);
+					}
+					ResetAnimation();
+				}
+			}
+		}
+	}
+
+	private bool BehaveAttemptCatch(Vector3 ballPos, Vector3 itsPos)
+	{
+		if (BallSCS.currentState != BallStateType.PlayerUnitOwned && BallSCS.currentState != BallStateType.Free)
+		{
+			return false;
+		}
+		if (ballPos.y > 1.8f)
+		{
+			return false;
+		}
+		bool result = false;
+		// 0.36 is CATCH_RANGE squared (0.6 * 0.6) against the squared flat distance from
+		// PresetBehave.
+		if (_currSqdLenBUFront <= 0.36f)
+		{
+			if (ballPos.y > NOMAL_UNIT_RADIUS)
+			{
+				BallSCS.instance.DoDropDown();
+				_moveVelocity = Vector3.zero;
+				return false;
+			}
+			result = true;
+			// A small negative z keeps the unit facing down the field after the catch.
+			_moveVelocity.z = -0.001f;
+		}
+		return result;
+	}
+
+	private void ResetAnimation()
+	{
+		if (_moveVelocity.x > 0.1f)
+		{
+			if (_currentAnim != UnitRALNONO.U_AnimationType.RightMoving)
+			{
+				_anim.Play("C_rightRun");
+				_currentAnim = UnitRALNONO.U_AnimationType.RightMoving;
+			}
+		}
+		else if (_moveVelocity.x < -0.1f)
+		{
+			if (_currentAnim != UnitRALNONO.U_AnimationType.LeftMoving)
+			{
+				_anim.Play("C_leftRun");
+				_currentAnim = UnitRALNONO.U_AnimationType.LeftMoving;
+			}
+		}
+		else if (_currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+		{
+			_anim.Play("C_Anim");
+			_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+		}
+	}
+
+	private void BehaveReseting()
+	{
+		_itsT.forward = new Vector3(0f, 0f, -0.001f);
+		_moveVelocity = new Vector3(0f, 0f, -0.001f);
+		_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+		_anim.Play("C_Anim");
+		_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+	}
+
+	private void BehaveRotating()
+	{
+		_moveVelocity = Vector3.zero;
+		if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingDownward)
+		{
+			_cachedForward = Vector3.RotateTowards(_cachedForward, -Vector3.forward, 10f * Time.deltaTime, 0f);
+			_cachedForward.y = 0f;
+			_itsT.forward = _cachedForward;
+			if (_cachedForward.z <= -1f)
+			{
+				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+			}
+		}
+		if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingUpward)
+		{
+			_cachedForward = Vector3.RotateTowards(_cachedForward, Vector3.forward, 10f * Time.deltaTime, 0f);
+			_cachedForward.y = 0f;
+			_itsT.forward = _cachedForward;
+			if (_cachedForward.z >= 1f)
+			{
+				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+			}
+		}
+	}
+
+	private void StopMoving()
+	{
+		_moveVelocity = Vector3.zero;
+	}
+
+	private void Behave_IFGoaled()
+	{
+		if (BallSCS.currentState == BallStateType.GoalIn)
+		{
+			if (_currentBehaviour != UnitRALNONO.BehaviourType.Stoped)
+			{
+				_moveVelocity = Vector3.zero;
+				_anim.Play("C_Anim");
+				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+			}
+			_currentBehaviour = UnitRALNONO.BehaviourType.Stoped;
+		}
+		else if ((BallSCS.currentState == BallStateType.Free || BallSCS.currentState == BallStateType.PlayerUnitOwned) && _currentBehaviour == UnitRALNONO.BehaviourType.Stoped)
+		{
+			_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+		}
+	}
+
+	private void Behave_Blocking(Vector3 ballPos, Vector3 itsPos)
+	{
+		// Blocks only when the ball is in front, within 25 units along z.
+		if (ballPos.z + 25f < itsPos.z || ballPos.z >= itsPos.z)
+		{
+			return;
+		}
+		_moveVelocity.x = 0f;
+		// A negative result from FindInActiveUnit drops the role offset for good and blocks on the
+		// ball's line.
+		if (MMSCS.instance.FindInActiveUnit(UnitGroupType.Opp4, itsPos.z, ballPos.z) < 0)
+		{
+			_blockOffsetX = 0f;
+		}
+		// Clamped gap from 1 to 11; it is not read below.
+		float num = itsPos.z - ballPos.z - 1.5f;
+		if (num < 1f)
+		{
+			num = 1f;
+		}
+		if (num > 11f)
+		{
+			num = 11f;
+		}
+		float num2 = ballPos.x + _blockOffsetX - itsPos.x;
+		float num3 = num2;
+		if (num3 > 1f)
+		{
+			num3 = 1f;
+		}
+		if (num3 < -1f)
+		{
+			num3 = -1f;
+		}
+		// Closeness factor: 20 away gives 0.5, 10 or nearer gives 1.
+		float num4 = (20f - (itsPos.z - ballPos.z)) * 0.05f + 0.5f;
+		if (num4 > 1f)
+		{
+			num4 = 1f;
+		}
+		if (num2 <= 15f && num2 >= -15f)
+		{
+			_moveVelocity.x = num3 * 6f * num4;
+		}
+		else
+		{
+			_moveVelocity.x = num3 * 6f * 0.5f * num4;
+		}
+		// Keeps blocking inside x -12 to 12.
+		RestrictPosX(itsPos.x);
+	}
+
+	private void BehaveRunForBall(Vector3 itsPos, Vector3 ballPos)
+	{
+		if (ballPos.z + 15f < itsPos.z || ballPos.z >= itsPos.z)
+		{
+			return;
+		}
+		// Holds still for 0.15 s after a kick.
+		if (MMSCS.instance.timeFromKicked <= 0.15f)
+		{
+			_moveVelocity = Vector3.zero;
+			return;
+		}
+		Vector3 a = ballPos;
+		Vector3 velocity = BallSCS.instance.GetVelocity();
+		// For a ball moving up z at speed 1 or more, aims where it will cross this unit's z.
+		if (velocity.z >= 1f)
+		{
+			float num = (itsPos.z - ballPos.z) / velocity.z;
+			a = ballPos + velocity * num;
+		}
+		float num2 = a.x - itsPos.x;
+		float num3 = num2;
+		if (num2 > 1f)
+		{
+			num3 = 1f;
+		}
+		if (num2 < -1f)
+		{
+			num3 = -1f;
+		}
+		if (num2 <= 15f && num2 >= -15f)
+		{
+			_moveVelocity.x = num3 * 6f;
+		}
+		else
+		{
+			_moveVelocity.x = 0f;
+		}
+		RestrictPosX(itsPos.x);
+	}
+
+	private void RestrictPosX(float posX)
+	{
+		if (posX <= -12f && _moveVelocity.x <= 0f)
+		{
+			_moveVelocity.x = 0f;
+		}
+		if (posX >= 12f && _moveVelocity.x >= 0f)
+		{
+			_moveVelocity.x = 0f;
+		}
+	}
+
+	private void PresetBehave()
+	{
+		Vector3 forward = _itsT.forward;
+		_cachedForward = forward;
+		Vector3 vector = BallSCS.instance.currentPos - _itsT.position;
+		vector.y = 0f;
+		_distXWithB = Mathf.Abs(vector.x);
+		_currSqdLenBUFront = Vector3.SqrMagnitude(vector);
+	}
+
+	protected override void InitGO()
+	{
+		_originPos = _itsT.position;
+		_currentBehaviour = UnitRALNONO.BehaviourType.Reseting;
+		_moveVelocity = Vector3.zero;
+		_disableToCatchBall = false;
+		_blockOffsetX = 0f;
+		// Wider role offset than OppUnit1CS (0.9 against 0.5).
+		if (_playingState == RoleType.LeftAttacker)
+		{
+			_blockOffsetX = -0.9f;
+		}
+		if (_playingState == RoleType.RightAttacker)
+		{
+			_blockOffsetX = 0.9f;
+		}
+	}
+
+	protected override void CloseGO()
+	{
+	}
+
+	protected override void UpdateEach()
+	{
+		PresetBehave();
+		Behave();
+	}
+
+	protected override void OnDestroyEach()
+	{
+		_anim = null;
+	}
+
+	/// <summary>
+	/// Ball placement 0.6 ahead along the facing, resting on the ground by its radius.
+	/// </summary>
+	protected override Vector3 GetLetPos()
+	{
+		Vector3 position = _itsT.position;
+		position += _cachedForward * 0.6f;
+		position.y = 0f + BallSCS.instance.itsRadius;
+		return position;
+	}
+}
