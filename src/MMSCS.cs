@@ -550,7 +550,7 @@ public class MMSCS : MonoBehaviour
         Vector3 signPos = _unitScripts[_playerGroupNo][_indicatedUnitIndex].itsPos;
         // While the ball waits in the air to be received, the sign turns yellow and steering is
         // suppressed, since signedRad then stays 0.
-        if (BallSCS.currentState == BallSCS.State.Receive_IdleAir)
+        if (BallSCS.currentState == BallStateType.Receive_IdleAir)
         {
             signType = IndexUnitSignCS.SignType.Yellow;
             isDrawTrail = false;

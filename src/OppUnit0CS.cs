@@ -90,7 +90,7 @@ public class OppUnit0CS : UnitRALNONO {
 	#region Special Methods
 
 	void Behave(){
-		if( _currentBehaviour == BehaviourType.Fixed ) return;
+		if( _currentBehaviour == BehaviourType.Stoped ) return;
 
 		// Quiting still falls through to the checks below, so a quitting keeper can still catch
 		// the ball.

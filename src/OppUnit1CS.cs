@@ -441,7 +441,7 @@ public class OppUnit1CS : UnitRALNONO
 		yield return new WaitForSeconds(1.25f * 0.25f);
 		if (_currentBehaviour == UnitRALNONO.BehaviourType.Sliding)
 		{
-			if (BallSCS.occupationSide == BallSCS.BallSideType.OnOppUnit)
+			if (BallSCS.currentState == BallStateType.OppUnitOwned)
 			{
 				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
 				_anim.Play("C_Anim");
