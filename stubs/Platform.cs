@@ -84,6 +84,9 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Drops what was read, as the end of the program does; the file stays.</summary>
+		internal static void Forget() { s_values = null; }
+
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
 		public static int GetInt(string key, int defaultValue)
@@ -107,7 +110,14 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, long> s_best = new Dictionary<string, long>();
 
-		public static readonly SocialPlatforms.LocalUser localUser = new SocialPlatforms.LocalUser();
+		public static SocialPlatforms.LocalUser localUser { get; private set; } = new SocialPlatforms.LocalUser();
+
+		/// <summary>Ends the run: signed out, the reported scores gone.</summary>
+		internal static void Forget()
+		{
+			s_best.Clear();
+			localUser = new SocialPlatforms.LocalUser();
+		}
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
