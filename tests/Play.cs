@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -51,6 +53,25 @@ public sealed class Play : IDisposable
 		for (int i = 0; i < maxFrames && !condition(); i++)
 			Headless.Step();
 		Assert.True(condition(), "not reached in " + maxFrames + " frames");
+	}
+
+	/// <summary>The active units of a group, read from MMSCS's pool.</summary>
+	public static List<UnitRALNONO> Units(UnitGroupType group)
+	{
+		GameObject[][] pools = (GameObject[][])typeof(MMSCS).GetField("_unitGOs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MMSCS.instance);
+		return pools[(int)group].Where(go => go.activeSelf).Select(go => go.GetComponent<UnitRALNONO>()).ToList();
+	}
+
+	public static T Unit<T>(int index) where T : UnitRALNONO
+	{
+		GameObject[][] pools = (GameObject[][])typeof(MMSCS).GetField("_unitGOs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MMSCS.instance);
+		return pools.SelectMany(p => p).Select(go => go.GetComponent<T>()).Where(u => u != null).ElementAt(index);
+	}
+
+	public static T Place<T>(UnitGroupType group, float x, float y, float dz, UnitRALNONO.RoleType role = UnitRALNONO.RoleType.None) where T : UnitRALNONO
+	{
+		int index = MMSCS.instance.ActivateUnit(group, new Vector3(x, y, BallSCS.instance.currentPos.z + dz), role);
+		return Unit<T>(index);
 	}
 
 	public void Dispose()
