@@ -56,13 +56,7 @@ namespace UnityEngine
 	{
 		public Color startColor = Color.white;
 		public Color endColor = Color.white;
-		Vector3[] _positions = new Vector3[2];
-
-		public int positionCount
-		{
-			get { return _positions.Length; }
-			set { System.Array.Resize(ref _positions, value); }
-		}
+		readonly Vector3[] _positions = new Vector3[2];
 
 		public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
 		public Vector3 GetPosition(int index) { return _positions[index]; }

@@ -26,15 +26,14 @@ namespace UnityEngine
 		public override bool Equals(object o) { return this == o as Object; }
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		public static Object Instantiate(Object original) { return Headless.Instantiate(original); }
+		public static Object Instantiate(Object original) { return Headless.Instantiate(original, null); }
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object copy = Headless.Instantiate(original);
-			GameObject go = copy as GameObject ?? ((Component)copy).gameObject;
-			go.transform.position = position;
-			go.transform.rotation = rotation;
-			return copy;
+			return Headless.Instantiate(original, go => {
+				go.transform.position = position;
+				go.transform.rotation = rotation;
+			});
 		}
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -123,7 +122,6 @@ namespace UnityEngine
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
 	}
 
@@ -176,9 +174,6 @@ namespace UnityEngine
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 	}
 
 	public class Behaviour : Component
@@ -217,8 +212,6 @@ namespace UnityEngine
 				routines.Add(co);
 			return co;
 		}
-
-		public void StopAllCoroutines() { routines.Clear(); }
 
 		public void Invoke(string methodName, float time)
 		{

@@ -87,15 +87,12 @@ namespace UnityEngine
 		/// <summary>Drops what was read, as the end of the program does; the file stays.</summary>
 		internal static void Forget() { s_values = null; }
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
 		public static int GetInt(string key, int defaultValue)
 		{
 			string value;
 			return Values.TryGetValue(key, out value) ? int.Parse(value) : defaultValue;
 		}
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
 
 		public static void Save()
@@ -110,14 +107,10 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, long> s_best = new Dictionary<string, long>();
 
-		public static SocialPlatforms.LocalUser localUser { get; private set; } = new SocialPlatforms.LocalUser();
+		public static readonly SocialPlatforms.LocalUser localUser = new SocialPlatforms.LocalUser();
 
-		/// <summary>Ends the run: signed out, the reported scores gone.</summary>
-		internal static void Forget()
-		{
-			s_best.Clear();
-			localUser = new SocialPlatforms.LocalUser();
-		}
+		/// <summary>Ends the run: the reported scores are gone.</summary>
+		internal static void Forget() { s_best.Clear(); }
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
@@ -138,12 +131,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public class LocalUser
 	{
-		public bool authenticated { get; private set; }
-
-		public void Authenticate(Action<bool> callback)
-		{
-			authenticated = true;
-			callback(true);
-		}
+		public void Authenticate(Action<bool> callback) { callback(true); }
 	}
 }

@@ -12,6 +12,20 @@ public class StartTests
 		}
 	}
 
+	[Fact]
+	public void TheMenuSpeaksKoreanWhenTheSystemDoes()
+	{
+		string lang = System.Environment.GetEnvironmentVariable("LANG");
+		System.Environment.SetEnvironmentVariable("LANG", "ko_KR.UTF-8");
+		try {
+			using (Play play = new Play()) {
+				Assert.Contains("play1 \"시작\"  play2 \"PLAY 2\"", play.Shown);
+			}
+		} finally {
+			System.Environment.SetEnvironmentVariable("LANG", lang);
+		}
+	}
+
 	[Theory]
 	[InlineData("DoPlay1BtnClick", "LvFlow1")]
 	[InlineData("DoPlay2BtnClick", "LvFlow2")]
