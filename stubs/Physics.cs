@@ -50,11 +50,12 @@ namespace UnityEngine
 			}
 
 			List<Collider> colliders = live.SelectMany(go => go.components.OfType<Collider>()).ToList();
+			bool[] hasBody = colliders.Select(c => (bool)c.GetComponent<Rigidbody>()).ToArray();
 			HashSet<Tuple<Collider, Collider>> touching = new HashSet<Tuple<Collider, Collider>>();
 			for (int i = 0; i < colliders.Count; i++)
 				for (int j = i + 1; j < colliders.Count; j++) {
 					Collider a = colliders[i], b = colliders[j];
-					if (a.gameObject == b.gameObject || (!a.GetComponent<Rigidbody>() && !b.GetComponent<Rigidbody>()))
+					if (a.gameObject == b.gameObject || (!hasBody[i] && !hasBody[j]))
 						continue;
 					if (!Overlap(a, b))
 						continue;
