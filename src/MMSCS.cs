@@ -593,10 +593,9 @@ public class MMSCS : MonoBehaviour
             {
                 // Scales the kick so the trail end lands 3.56 units past the goal line instead of
                 // overshooting. Example: ball z 0, goal z 10, unclamped end z 20 gives factor
-                // 13.56/20 = 0.678, and the end is then placed at 0.60 of the scaled kick, not
-                // 0.4.
+                // 13.56/20 = 0.678, and the end is then at z 13.56.
                 kickDir *= (goalLinePosZ +3.56f - ballPosXZ.z) / (trailDestPos.z - ballPosXZ.z);
-                trailDestPos = ballPosXZ + (kickDir * 0.60f);
+                trailDestPos = ballPosXZ + (kickDir * 0.4f);
             }
 
             receiveUnitIndex = FindReceiveTarget(kickDir, trailDestPos);

@@ -163,13 +163,12 @@ public class OppUnit0CS : UnitRALNONO {
 				}
 			}
 			else{
-				// Ball height is flattened into the catch point, but the distance below still uses
-				// the unflattened ball position; the height test then allows up to 1.35 above the
-				// catch point.
+				// Ball height is flattened into the catch point, so the reach is measured on the
+				// ground plane; the height test then allows up to 1.35 above the catch point.
 				ballPos.y = headPos.y;
 
-				float sqr_distance = (BallSCS.instance.currentPos - headPos).sqrMagnitude;
-				if( sqr_distance <= CATCH_RANGE*CATCH_RANGE && ballPos.y <= headPos.y + 1.35f ){
+				float sqr_distance = (ballPos - headPos).sqrMagnitude;
+				if( sqr_distance <= CATCH_RANGE*CATCH_RANGE && BallSCS.instance.currentPos.y <= headPos.y + 1.35f ){
 
 					BallSCS.instance.DoOwnBall(_groupId, _unitId);
 					result = true;

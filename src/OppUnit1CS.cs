@@ -363,6 +363,7 @@ public class OppUnit1CS : UnitRALNONO
 				_anim.Play("C_rightSliding");
 			}
 			_currentAnim = UnitRALNONO.U_AnimationType.Sliding;
+			_disableToCatchBall = false;
 			StartCoroutine(ProcessSliding());
 			SoundManager.instance.SoundSliding2();
 			_currentBehaviour = UnitRALNONO.BehaviourType.Sliding;

@@ -370,7 +370,7 @@ public class PlayerUnitCS : UnitRALNONO
 				}
 			}
 			
-			_moveVelocity.x = 0.0f;
+			_moveVelocity.x = VELOCITY_X_WITH_BALL;
 		} else if (dirX < 0.0f) {
 			if (uPosX <= -11.8f) {
 				// いでこみを右によせる。
@@ -393,7 +393,7 @@ public class PlayerUnitCS : UnitRALNONO
 				}
 			}
 
-			_moveVelocity.x = 0.0f;
+			_moveVelocity.x = -VELOCITY_X_WITH_BALL;
 		} else {
 			// いでこみを左によせる。
 			if (_ballLetPosX > 0.0f) {

@@ -47,6 +47,23 @@ public class DefenderTests
 	}
 
 	[Fact]
+	public void AnOpp1DefenderWhoseSlideMissedTakesTheBallWithHisNextSlide()
+	{
+		using (Play play = new Play().StartLevel()) {
+			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 0f, 0.55f, 8f, UnitRALNONO.RoleType.Nomal);
+			Transform carrier = Play.Unit<PlayerUnitCS>(0).transform;
+			play.StepUntil(() => opp.currentBehaviour == UnitRALNONO.BehaviourType.Sliding, 300);
+			carrier.position += new Vector3(8f, 0f, 0f);
+			play.StepUntil(() => opp.currentBehaviour != UnitRALNONO.BehaviourType.Sliding, 90);
+			Assert.Equal(BallStateType.PlayerUnitOwned, BallSCS.currentState);
+			carrier.position = opp.itsPos + new Vector3(0f, 0f, -4f);
+			play.StepUntil(() => opp.currentBehaviour == UnitRALNONO.BehaviourType.Sliding, 60);
+			play.StepUntil(() => BallSCS.currentState == BallStateType.OppUnitOwned || opp.currentBehaviour != UnitRALNONO.BehaviourType.Sliding, 90);
+			Assert.Equal(UnitGroupType.Opp1, BallSCS.occupationSide);
+		}
+	}
+
+	[Fact]
 	public void AnOpp1DefenderRunsForALooseBall()
 	{
 		using (Play play = new Play().StartLevel()) {

@@ -18,14 +18,18 @@ public class TouchTests
 	}
 
 	[Fact]
-	public void ASidewaysDragMovesTheCarriedBallToThatSideAndKicksNothing()
+	public void ASidewaysDragTakesTheCarrierAndTheBallToThatSideAndKicksNothing()
 	{
 		using (Play play = new Play().StartLevel()) {
 			Assert.Contains("trail grey", play.Do("press 360 300", "drag 560 300", "step 20"));
 			Vector3 carrier = MMSCS.instance.GetIndicatedPUPos(Vector3.zero);
 			Assert.Equal(0.7f, BallSCS.instance.currentPos.x - carrier.x, 3);
+			// The carrier runs sideways at 5.5 a second.
+			Assert.Equal(5.5f * 20f / 60f, carrier.x, 1);
 			play.Do("drag 160 300", "step 30");
+			carrier = MMSCS.instance.GetIndicatedPUPos(Vector3.zero);
 			Assert.Equal(-0.7f, BallSCS.instance.currentPos.x - carrier.x, 3);
+			Assert.InRange(carrier.x, -1f, -0.5f);
 			play.Do("release", "step 10");
 			Assert.Equal(BallStateType.PlayerUnitOwned, BallSCS.currentState);
 		}
