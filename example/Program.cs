@@ -101,7 +101,7 @@ public static class Program
 		if (menu != null) {
 			lines.Add(string.Format("[{0}] play1 \"{1}\"  play2 \"{2}\"  sound {3}  music {4}", Headless.SceneName,
 				menu.UI_play1Text.text, menu.UI_play2Text.text, menu.UI_soundToggle.isOn ? "on" : "off", Music()));
-		} else if (UnityEngine.Object.FindObjectOfType(typeof(LvFlowRALNONO)) != null) {
+		} else if (UnityEngine.Object.FindObjectOfType(typeof(LvFlowCS)) != null) {
 			lines.Add(Level());
 		} else {
 			lines.Add("[" + Headless.SceneName + "]");

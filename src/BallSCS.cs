@@ -210,7 +210,7 @@ public class BallSCS : MonoBehaviour
 			CheckGoalIn(pos);
 		}
 
-		if (isLoose && Mathf.Abs(pos.x) > LvFlowRALNONO.FEILD_HALF_WIDTH) {
+		if (isLoose && Mathf.Abs(pos.x) > LvFlowCS.FEILD_HALF_WIDTH) {
 			currentState = BallStateType.OutLined;
 			_velocity = Vector3.zero;
 		}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The goal post ahead of the ball. LvFlowRALNONO moves it further ahead only once the ball has
+/// The goal post ahead of the ball. LvFlowCS moves it further ahead only once the ball has
 /// passed its line.
 /// </summary>
 public class GoalPostCS : MonoBehaviour

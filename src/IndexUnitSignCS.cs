@@ -23,7 +23,7 @@ public class IndexUnitSignCS : MonoBehaviour
 		GameObject shownSign = (signType == SignType.Green) ? greenSign : yellowSign;
 		GameObject hiddenSign = (signType == SignType.Green) ? yellowSign : greenSign;
 
-		pos.y = LvFlowRALNONO.SHADOW_POS_Y;
+		pos.y = LvFlowCS.SHADOW_POS_Y;
 		shownSign.transform.position = pos;
 		shownSign.SetActive(true);
 		hiddenSign.SetActive(false);

@@ -7,7 +7,7 @@ using UnityEngine;
  * actually, linesigns is just a soccer player model.
  * but it has no physics. 
  */
-public class LineSignCS : UnitRALNONO {
+public class LineSignCS : UnitCS {
 
 	#region System Event
 
@@ -22,7 +22,7 @@ public class LineSignCS : UnitRALNONO {
 
 
 
-	#region UnitRALNONO
+	#region UnitCS
 
 	/// <summary>
 	/// Mirrors the model on X so the sign faces the other way; any other role resets to normal

@@ -5,7 +5,7 @@ using UnityEngine;
 /// [Lv1 or Lv2] Initial Flow of Game-play
 ///
 /// </summary>
-public class LvFlow1CS : LvFlowRALNONO
+public class LvFlow1CS : LvFlowCS
 {
 	public const int	CurrentLvNum		= 2;
 
@@ -39,7 +39,7 @@ public class LvFlow1CS : LvFlowRALNONO
 		SoundManager.instance.Init();
 		
 		Vector3 currPos = new Vector3(0, 0.55f, BallSCS.instance.currentPos.z - 1.0f);
-		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Players, currPos, UnitRALNONO.RoleType.First);
+		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Players, currPos, UnitCS.RoleType.First);
 		
 		MMSCS.instance.ResetIndicatedUnit(idxActivated);		// Indicated
 		

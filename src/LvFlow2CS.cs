@@ -5,7 +5,7 @@ using UnityEngine;
 /// [Lv2 or Lv3] Initial Flow of Game-play
 ///
 /// </summary>
-public class LvFlow2CS : LvFlowRALNONO
+public class LvFlow2CS : LvFlowCS
 {
 	public const int	CurrentLvNum		= 3;
 	private const int	GLINE_LEN			= 129;
@@ -45,7 +45,7 @@ public class LvFlow2CS : LvFlowRALNONO
 		SoundManager.instance.Init();
 		
 		Vector3 currPos = new Vector3(0, 0.55f, BallSCS.instance.currentPos.z - 1.0f);
-		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Players, currPos, UnitRALNONO.RoleType.First);
+		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Players, currPos, UnitCS.RoleType.First);
 		
 		MMSCS.instance.ResetIndicatedUnit(idxActivated);		// Indicated
 		

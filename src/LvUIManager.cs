@@ -115,7 +115,7 @@ public class LvUIManager : MonoBehaviour
 	public void ShowPlayResult()
 	{
 		int bestScore = KGlobal.instance.LoadLv2Data();
-		if (LvFlowRALNONO.currentLv == LvFlow1CS.CurrentLvNum) {
+		if (LvFlowCS.currentLv == LvFlow1CS.CurrentLvNum) {
 			bestScore = KGlobal.instance.LoadLv1Data();
 		}
 

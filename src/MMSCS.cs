@@ -4,7 +4,7 @@ public class MMSCS : MonoBehaviour
 {
     private GameObject[] _unitPFs = new GameObject[11];
     private GameObject[][] _unitGOs = new GameObject[11][];
-    private UnitRALNONO[][] _unitScripts = new UnitRALNONO[11][];
+    private UnitCS[][] _unitScripts = new UnitCS[11][];
 
 	/// <summary>
 	/// Lazily found or created; Awake is called by hand on a found instance so its flags reset
@@ -156,7 +156,7 @@ public class MMSCS : MonoBehaviour
         for (groupIndex = 0; groupIndex < len; groupIndex++)
         {
             _unitGOs[groupIndex] = new GameObject[_unitGOsMax[groupIndex]];
-            _unitScripts[groupIndex] = new UnitRALNONO[_unitGOsMax[groupIndex]];
+            _unitScripts[groupIndex] = new UnitCS[_unitGOsMax[groupIndex]];
         }
 
         groupIndex = 0;
@@ -168,7 +168,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "PLAYERS_U";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType.Players");
@@ -185,7 +185,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "GOAL_KEEPER";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType.Opp0");
@@ -202,7 +202,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "OPP1U";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType.Opp1");
@@ -219,7 +219,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "OPP2U";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType.Opp2");
@@ -236,7 +236,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "OPP3U";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType.Opp3");
@@ -253,7 +253,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "OPP4U";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType.Opp4");
@@ -270,7 +270,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "LINE_SIGN";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType LineSign");
@@ -287,7 +287,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "Block1";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType Block1");
@@ -304,7 +304,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "Block2";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType Block2");
@@ -321,7 +321,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "SpZone0";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType SpZone0");
@@ -338,7 +338,7 @@ public class MMSCS : MonoBehaviour
             {
                 _unitGOs[groupIndex][i].SetActive(false);
                 _unitGOs[groupIndex][i].name = "SpZone1";
-                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitRALNONO>();
+                _unitScripts[groupIndex][i] = _unitGOs[groupIndex][i].GetComponent<UnitCS>();
             }
             else
                 throw new UnityException("Failed Instantiate UnitGroupType SpZone1");
@@ -438,7 +438,7 @@ public class MMSCS : MonoBehaviour
     /// Returns the slot index or -1 when the pool is full; on -1 nothing is moved, activated or
     /// counted. Position is set before SetActive so the unit never shows a frame at its old place.
     /// </summary>
-    public int ActivateUnit(UnitGroupType groupId, Vector3 genPos, UnitRALNONO.RoleType roleState)
+    public int ActivateUnit(UnitGroupType groupId, Vector3 genPos, UnitCS.RoleType roleState)
     {
         int indexNum = (int)groupId;
         int newIndex = GetUnitIndex(groupId);
@@ -542,7 +542,7 @@ public class MMSCS : MonoBehaviour
     {
         if (!_indexUnitSignCS) {            return;        }
         
-        // Assumes the player group holds PlayerUnitCS components; any other UnitRALNONO type here
+        // Assumes the player group holds PlayerUnitCS components; any other UnitCS type here
         // would make the cast throw.
         PlayerUnitCS pUnitScript = (PlayerUnitCS)_unitScripts[_playerGroupNo][_indicatedUnitIndex];
         IndexUnitSignCS.SignType signType = IndexUnitSignCS.SignType.Green;

@@ -6,7 +6,7 @@ using System.Collections;
 /// Opposing goalkeeper: follows the ball along X in front of the goal line, then commits to a leap,
 /// jump or swoop when a shot will reach it, and takes the ball when it comes within catch range.
 /// </summary>
-public class OppUnit0CS : UnitRALNONO {
+public class OppUnit0CS : UnitCS {
 
 	#region const fields
 
@@ -68,7 +68,7 @@ public class OppUnit0CS : UnitRALNONO {
 		_itsT = transform;
 		Rigidbody rb = GetComponent<Rigidbody>();
 		if( rb ){
-			_itsR = rb;		//the field, _itsR is defined in the parent class, UniRALNONO
+			_itsR = rb;		//the field, _itsR is defined in the parent class, UnitCS
 			rb = null; 
 		}
 
@@ -422,7 +422,7 @@ public class OppUnit0CS : UnitRALNONO {
 	#endregion
 	
 
-	#region UnitRALNONO
+	#region UnitCS
 
 	protected override void InitGO(){
 		// cache

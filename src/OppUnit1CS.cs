@@ -5,7 +5,7 @@ using UnityEngine;
 /// Defender that faces the ball, shifts sideways to block the ball carrier, runs to a loose ball
 /// and slide-tackles when the carrier comes close in front.
 /// </summary>
-public class OppUnit1CS : UnitRALNONO
+public class OppUnit1CS : UnitCS
 {
 	public const float LAY_POS_Y = 0.5f;
 
@@ -55,7 +55,7 @@ public class OppUnit1CS : UnitRALNONO
 
 	private Vector3 _originPos;
 
-	private UnitRALNONO.U_AnimationType _currentAnim;
+	private U_AnimationType _currentAnim;
 
 	private void Awake()
 	{
@@ -81,14 +81,14 @@ public class OppUnit1CS : UnitRALNONO
 
 	private void Behave()
 	{
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.Reseting)
+		if (_currentBehaviour == BehaviourType.Reseting)
 		{
 			BehaveReseting();
 			return;
 		}
 		switch (_currentBehaviour)
 		{
-		case UnitRALNONO.BehaviourType.None:
+		case BehaviourType.None:
 			return;
 		}
 		// Ball position is read once per update so every later check in this pass sees the same
@@ -99,41 +99,41 @@ public class OppUnit1CS : UnitRALNONO
 		if (BallSCS.currentState == BallStateType.OutLined)
 		{
 			StopMoving();
-			if (_currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+			if (_currentAnim != U_AnimationType.Stoped)
 			{
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
 		else if (BehaveAttemptCatch(currentPos, position))
 		{
 			BallSCS.instance.DoOwnBall(_groupId, _unitId);
-			if (_currentAnim != UnitRALNONO.U_AnimationType.Sliding && _currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+			if (_currentAnim != U_AnimationType.Sliding && _currentAnim != U_AnimationType.Stoped)
 			{
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
 		else
 		{
-			if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingDownward || _currentBehaviour == UnitRALNONO.BehaviourType.RotatingUpward)
+			if (_currentBehaviour == BehaviourType.RotatingDownward || _currentBehaviour == BehaviourType.RotatingUpward)
 			{
 				BehaveRotating();
 			}
 			Behave_IFGoaled();
-			if (_currentBehaviour == UnitRALNONO.BehaviourType.Default)
+			if (_currentBehaviour == BehaviourType.Default)
 			{
 				// The unit must face the ball's side along z before it blocks or chases; while the
 				// facing is off it only turns and returns.
 				if (position.z < currentPos.z && _cachedForward.z < 1f)
 				{
-					_currentBehaviour = UnitRALNONO.BehaviourType.RotatingUpward;
+					_currentBehaviour = BehaviourType.RotatingUpward;
 					ResetAnimation();
 					return;
 				}
 				if (position.z >= currentPos.z && _cachedForward.z > -1f)
 				{
-					_currentBehaviour = UnitRALNONO.BehaviourType.RotatingDownward;
+					_currentBehaviour = BehaviourType.RotatingDownward;
 					ResetAnimation();
 					return;
 				}
@@ -176,7 +176,7 @@ public class OppUnit1CS : UnitRALNONO
 			return false;
 		}
 		bool result = false;
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.Sliding)
+		if (_currentBehaviour == BehaviourType.Sliding)
 		{
 			if (ballPos.y > NOMAL_UNIT_RADIUS)
 			{
@@ -214,24 +214,24 @@ public class OppUnit1CS : UnitRALNONO
 	{
 		if (_moveVelocity.x > 0.1f)
 		{
-			if (_currentAnim != UnitRALNONO.U_AnimationType.RightMoving)
+			if (_currentAnim != U_AnimationType.RightMoving)
 			{
 				_anim.Play("C_rightRun");
-				_currentAnim = UnitRALNONO.U_AnimationType.RightMoving;
+				_currentAnim = U_AnimationType.RightMoving;
 			}
 		}
 		else if (_moveVelocity.x < -0.1f)
 		{
-			if (_currentAnim != UnitRALNONO.U_AnimationType.LeftMoving)
+			if (_currentAnim != U_AnimationType.LeftMoving)
 			{
 				_anim.Play("C_leftRun");
-				_currentAnim = UnitRALNONO.U_AnimationType.LeftMoving;
+				_currentAnim = U_AnimationType.LeftMoving;
 			}
 		}
-		else if (_currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+		else if (_currentAnim != U_AnimationType.Stoped)
 		{
 			_anim.Play("C_Anim");
-			_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+			_currentAnim = U_AnimationType.Stoped;
 		}
 	}
 
@@ -240,15 +240,15 @@ public class OppUnit1CS : UnitRALNONO
 		// A tiny negative z gives a valid downward facing without adding real movement.
 		_itsT.forward = new Vector3(0f, 0f, -0.001f);
 		_moveVelocity = new Vector3(0f, 0f, -0.001f);
-		_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+		_currentBehaviour = BehaviourType.Default;
 		_anim.Play("C_Anim");
-		_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+		_currentAnim = U_AnimationType.Stoped;
 	}
 
 	private void BehaveRotating()
 	{
 		_moveVelocity = Vector3.zero;
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingDownward)
+		if (_currentBehaviour == BehaviourType.RotatingDownward)
 		{
 			// Turns at up to 10 radians per second; the behaviour returns to Default only when z
 			// reaches exactly -1 or 1.
@@ -257,17 +257,17 @@ public class OppUnit1CS : UnitRALNONO
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z <= -1f)
 			{
-				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+				_currentBehaviour = BehaviourType.Default;
 			}
 		}
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingUpward)
+		if (_currentBehaviour == BehaviourType.RotatingUpward)
 		{
 			_cachedForward = Vector3.RotateTowards(_cachedForward, Vector3.forward, 10f * Time.deltaTime, 0f);
 			_cachedForward.y = 0f;
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z >= 1f)
 			{
-				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+				_currentBehaviour = BehaviourType.Default;
 			}
 		}
 	}
@@ -281,17 +281,17 @@ public class OppUnit1CS : UnitRALNONO
 	{
 		if (BallSCS.currentState == BallStateType.GoalIn)
 		{
-			if (_currentBehaviour != UnitRALNONO.BehaviourType.Stoped)
+			if (_currentBehaviour != BehaviourType.Stoped)
 			{
 				_moveVelocity = Vector3.zero;
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 			}
-			_currentBehaviour = UnitRALNONO.BehaviourType.Stoped;
+			_currentBehaviour = BehaviourType.Stoped;
 		}
-		else if ((BallSCS.currentState == BallStateType.Free || BallSCS.currentState == BallStateType.PlayerUnitOwned) && _currentBehaviour == UnitRALNONO.BehaviourType.Stoped)
+		else if ((BallSCS.currentState == BallStateType.Free || BallSCS.currentState == BallStateType.PlayerUnitOwned) && _currentBehaviour == BehaviourType.Stoped)
 		{
-			_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+			_currentBehaviour = BehaviourType.Default;
 		}
 	}
 
@@ -362,11 +362,11 @@ public class OppUnit1CS : UnitRALNONO
 			{
 				_anim.Play("C_rightSliding");
 			}
-			_currentAnim = UnitRALNONO.U_AnimationType.Sliding;
+			_currentAnim = U_AnimationType.Sliding;
 			_disableToCatchBall = false;
 			StartCoroutine(ProcessSliding());
 			SoundManager.instance.SoundSliding2();
-			_currentBehaviour = UnitRALNONO.BehaviourType.Sliding;
+			_currentBehaviour = BehaviourType.Sliding;
 			return true;
 		}
 		return false;
@@ -435,25 +435,25 @@ public class OppUnit1CS : UnitRALNONO
 	private IEnumerator ProcessSliding()
 	{
 		yield return new WaitForSeconds(1.25f * 0.75f);
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.Sliding)
+		if (_currentBehaviour == BehaviourType.Sliding)
 		{
 			_disableToCatchBall = true;
 		}
 		yield return new WaitForSeconds(1.25f * 0.25f);
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.Sliding)
+		if (_currentBehaviour == BehaviourType.Sliding)
 		{
 			if (BallSCS.currentState == BallStateType.OppUnitOwned)
 			{
-				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+				_currentBehaviour = BehaviourType.Default;
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 				StopMoving();
 			}
 			else
 			{
-				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+				_currentBehaviour = BehaviourType.Default;
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
 	}
@@ -474,7 +474,7 @@ public class OppUnit1CS : UnitRALNONO
 	protected override void InitGO()
 	{
 		_originPos = _itsT.position;
-		_currentBehaviour = UnitRALNONO.BehaviourType.Reseting;
+		_currentBehaviour = BehaviourType.Reseting;
 		_moveVelocity = Vector3.zero;
 		_disableToCatchBall = false;
 		_blockOffsetX = 0f;
@@ -489,7 +489,7 @@ public class OppUnit1CS : UnitRALNONO
 		}
 		_slidingSpeed = 5f;
 		// Every level other than 2 slides one unit faster.
-		if (LvFlowRALNONO.currentLv != 2)
+		if (LvFlowCS.currentLv != 2)
 		{
 			_slidingSpeed += 1f;
 		}

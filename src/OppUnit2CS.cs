@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Fixed defender that never moves; it only wins or knocks down a ball that comes near.
 /// </summary>
-public class OppUnit2CS : UnitRALNONO
+public class OppUnit2CS : UnitCS
 {
 	private const float CATCH_RANGE = 1f;
 

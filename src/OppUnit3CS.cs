@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Defender that patrols left and right around its start x and stops for good once the ball is won.
 /// </summary>
-public class OppUnit3CS : UnitRALNONO
+public class OppUnit3CS : UnitCS
 {
 	public const float RALLY_DIST = 10f;
 
@@ -23,7 +23,7 @@ public class OppUnit3CS : UnitRALNONO
 
 	private float _startPosX;
 
-	private UnitRALNONO.U_AnimationType _currentAnim;
+	private U_AnimationType _currentAnim;
 
 	private Animator _anim;
 
@@ -57,7 +57,7 @@ public class OppUnit3CS : UnitRALNONO
 
 	private void Behave()
 	{
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.Stoped)
+		if (_currentBehaviour == BehaviourType.Stoped)
 		{
 			return;
 		}
@@ -65,13 +65,13 @@ public class OppUnit3CS : UnitRALNONO
 		if (BallSCS.currentState == BallStateType.OppUnitOwned)
 		{
 			_moveVelocity = Vector3.zero;
-			_currentBehaviour = UnitRALNONO.BehaviourType.Stoped;
+			_currentBehaviour = BehaviourType.Stoped;
 			return;
 		}
 		if (CheckCatchedBall())
 		{
 			_moveVelocity = Vector3.zero;
-			_currentBehaviour = UnitRALNONO.BehaviourType.Stoped;
+			_currentBehaviour = BehaviourType.Stoped;
 			return;
 		}
 		float x = _itsT.position.x;
@@ -87,24 +87,24 @@ public class OppUnit3CS : UnitRALNONO
 		}
 		if (_moveVelocity.x < 0f)
 		{
-			if (_currentAnim != UnitRALNONO.U_AnimationType.LeftMoving)
+			if (_currentAnim != U_AnimationType.LeftMoving)
 			{
 				_anim.Play("LeftGo");
-				_currentAnim = UnitRALNONO.U_AnimationType.LeftMoving;
+				_currentAnim = U_AnimationType.LeftMoving;
 			}
 		}
 		else if (_moveVelocity.x > 0f)
 		{
-			if (_currentAnim != UnitRALNONO.U_AnimationType.RightMoving)
+			if (_currentAnim != U_AnimationType.RightMoving)
 			{
 				_anim.Play("RightGo");
-				_currentAnim = UnitRALNONO.U_AnimationType.RightMoving;
+				_currentAnim = U_AnimationType.RightMoving;
 			}
 		}
-		else if (_currentAnim != UnitRALNONO.U_AnimationType.Default)
+		else if (_currentAnim != U_AnimationType.Default)
 		{
 			_anim.Play("AnimOpp3");
-			_currentAnim = UnitRALNONO.U_AnimationType.Default;
+			_currentAnim = U_AnimationType.Default;
 		}
 	}
 
@@ -144,8 +144,8 @@ public class OppUnit3CS : UnitRALNONO
 		// Starts moving right at patrol speed; rotated 180 degrees to face down the field.
 		_moveVelocity = new Vector3(6f, 0f, 0f);
 		_startPosX = _itsT.position.x;
-		_currentBehaviour = UnitRALNONO.BehaviourType.Default;
-		_currentAnim = UnitRALNONO.U_AnimationType.None;
+		_currentBehaviour = BehaviourType.Default;
+		_currentAnim = U_AnimationType.None;
 		_itsT.rotation = Quaternion.Euler(new Vector3(0f, 180f, 0f));
 	}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Defender like OppUnit1CS but faster sideways and without a slide tackle.
 /// </summary>
-public class OppUnit4CS : UnitRALNONO
+public class OppUnit4CS : UnitCS
 {
 	public const float LAY_POS_Y = 0.5f;
 
@@ -39,7 +39,7 @@ public class OppUnit4CS : UnitRALNONO
 
 	private Vector3 _originPos;
 
-	private UnitRALNONO.U_AnimationType _currentAnim;
+	private U_AnimationType _currentAnim;
 
 	private void Awake()
 	{
@@ -61,14 +61,14 @@ public class OppUnit4CS : UnitRALNONO
 
 	private void Behave()
 	{
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.Reseting)
+		if (_currentBehaviour == BehaviourType.Reseting)
 		{
 			BehaveReseting();
 			return;
 		}
 		switch (_currentBehaviour)
 		{
-		case UnitRALNONO.BehaviourType.None:
+		case BehaviourType.None:
 			return;
 		}
 		Vector3 currentPos = BallSCS.instance.currentPos;
@@ -77,39 +77,39 @@ public class OppUnit4CS : UnitRALNONO
 		if (BallSCS.currentState == BallStateType.OutLined)
 		{
 			StopMoving();
-			if (_currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+			if (_currentAnim != U_AnimationType.Stoped)
 			{
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
 		else if (BehaveAttemptCatch(currentPos, position))
 		{
 			BallSCS.instance.DoOwnBall(_groupId, _unitId);
-			if (_currentAnim != UnitRALNONO.U_AnimationType.Sliding && _currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+			if (_currentAnim != U_AnimationType.Sliding && _currentAnim != U_AnimationType.Stoped)
 			{
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
 		else
 		{
-			if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingDownward || _currentBehaviour == UnitRALNONO.BehaviourType.RotatingUpward)
+			if (_currentBehaviour == BehaviourType.RotatingDownward || _currentBehaviour == BehaviourType.RotatingUpward)
 			{
 				BehaveRotating();
 			}
 			Behave_IFGoaled();
-			if (_currentBehaviour == UnitRALNONO.BehaviourType.Default)
+			if (_currentBehaviour == BehaviourType.Default)
 			{
 				if (position.z < currentPos.z && _cachedForward.z < 1f)
 				{
-					_currentBehaviour = UnitRALNONO.BehaviourType.RotatingUpward;
+					_currentBehaviour = BehaviourType.RotatingUpward;
 					ResetAnimation();
 					return;
 				}
 				if (position.z >= currentPos.z && _cachedForward.z > -1f)
 				{
-					_currentBehaviour = UnitRALNONO.BehaviourType.RotatingDownward;
+					_currentBehaviour = BehaviourType.RotatingDownward;
 					ResetAnimation();
 					return;
 				}
@@ -162,24 +162,24 @@ public class OppUnit4CS : UnitRALNONO
 	{
 		if (_moveVelocity.x > 0.1f)
 		{
-			if (_currentAnim != UnitRALNONO.U_AnimationType.RightMoving)
+			if (_currentAnim != U_AnimationType.RightMoving)
 			{
 				_anim.Play("C_rightRun");
-				_currentAnim = UnitRALNONO.U_AnimationType.RightMoving;
+				_currentAnim = U_AnimationType.RightMoving;
 			}
 		}
 		else if (_moveVelocity.x < -0.1f)
 		{
-			if (_currentAnim != UnitRALNONO.U_AnimationType.LeftMoving)
+			if (_currentAnim != U_AnimationType.LeftMoving)
 			{
 				_anim.Play("C_leftRun");
-				_currentAnim = UnitRALNONO.U_AnimationType.LeftMoving;
+				_currentAnim = U_AnimationType.LeftMoving;
 			}
 		}
-		else if (_currentAnim != UnitRALNONO.U_AnimationType.Stoped)
+		else if (_currentAnim != U_AnimationType.Stoped)
 		{
 			_anim.Play("C_Anim");
-			_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+			_currentAnim = U_AnimationType.Stoped;
 		}
 	}
 
@@ -187,32 +187,32 @@ public class OppUnit4CS : UnitRALNONO
 	{
 		_itsT.forward = new Vector3(0f, 0f, -0.001f);
 		_moveVelocity = new Vector3(0f, 0f, -0.001f);
-		_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+		_currentBehaviour = BehaviourType.Default;
 		_anim.Play("C_Anim");
-		_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+		_currentAnim = U_AnimationType.Stoped;
 	}
 
 	private void BehaveRotating()
 	{
 		_moveVelocity = Vector3.zero;
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingDownward)
+		if (_currentBehaviour == BehaviourType.RotatingDownward)
 		{
 			_cachedForward = Vector3.RotateTowards(_cachedForward, -Vector3.forward, 10f * Time.deltaTime, 0f);
 			_cachedForward.y = 0f;
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z <= -1f)
 			{
-				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+				_currentBehaviour = BehaviourType.Default;
 			}
 		}
-		if (_currentBehaviour == UnitRALNONO.BehaviourType.RotatingUpward)
+		if (_currentBehaviour == BehaviourType.RotatingUpward)
 		{
 			_cachedForward = Vector3.RotateTowards(_cachedForward, Vector3.forward, 10f * Time.deltaTime, 0f);
 			_cachedForward.y = 0f;
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z >= 1f)
 			{
-				_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+				_currentBehaviour = BehaviourType.Default;
 			}
 		}
 	}
@@ -226,17 +226,17 @@ public class OppUnit4CS : UnitRALNONO
 	{
 		if (BallSCS.currentState == BallStateType.GoalIn)
 		{
-			if (_currentBehaviour != UnitRALNONO.BehaviourType.Stoped)
+			if (_currentBehaviour != BehaviourType.Stoped)
 			{
 				_moveVelocity = Vector3.zero;
 				_anim.Play("C_Anim");
-				_currentAnim = UnitRALNONO.U_AnimationType.Stoped;
+				_currentAnim = U_AnimationType.Stoped;
 			}
-			_currentBehaviour = UnitRALNONO.BehaviourType.Stoped;
+			_currentBehaviour = BehaviourType.Stoped;
 		}
-		else if ((BallSCS.currentState == BallStateType.Free || BallSCS.currentState == BallStateType.PlayerUnitOwned) && _currentBehaviour == UnitRALNONO.BehaviourType.Stoped)
+		else if ((BallSCS.currentState == BallStateType.Free || BallSCS.currentState == BallStateType.PlayerUnitOwned) && _currentBehaviour == BehaviourType.Stoped)
 		{
-			_currentBehaviour = UnitRALNONO.BehaviourType.Default;
+			_currentBehaviour = BehaviourType.Default;
 		}
 	}
 
@@ -358,7 +358,7 @@ public class OppUnit4CS : UnitRALNONO
 	protected override void InitGO()
 	{
 		_originPos = _itsT.position;
-		_currentBehaviour = UnitRALNONO.BehaviourType.Reseting;
+		_currentBehaviour = BehaviourType.Reseting;
 		_moveVelocity = Vector3.zero;
 		_disableToCatchBall = false;
 		_blockOffsetX = 0f;

@@ -5,7 +5,7 @@ using System.Collections;
 /// Player-side footballer. Each frame it re-reads its offset to the ball, then either turns toward
 /// the ball, chases it, carries it, or stands; physics velocity is written only in FixedUpdate.
 /// </summary>
-public class PlayerUnitCS : UnitRALNONO
+public class PlayerUnitCS : UnitCS
 {
 	public const float NOMAL_VELOCITY_Z = 2.5f;
 	public const float MAX_VELOCITY = 11.0f;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Square zone of half-size 2.5 on x and z, queried only through VerifyInZone; it has no per-frame
 /// behaviour.
 /// </summary>
-public class SpZone0CS : UnitRALNONO
+public class SpZone0CS : UnitCS
 {
 	//=======================================================================================
 	//=======================================================================================

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Square zone of half-size 4.25 on x and z, queried only through VerifyInZone; it has no per-frame
 /// behaviour.
 /// </summary>
-public class SpZone1CS : UnitRALNONO
+public class SpZone1CS : UnitCS
 {
 	//=======================================================================================
 	//=======================================================================================

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Wall that gives one score point and 0.2 energy on the first ball hit, and drops when a player
 /// touches it.
 /// </summary>
-public class WallUnit1CS : UnitRALNONO
+public class WallUnit1CS : UnitCS
 {
 	private const string PLAYERS_TAG = "Player";
 	private const string BALL_TAG = "Ball";

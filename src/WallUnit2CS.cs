@@ -4,7 +4,7 @@ using UnityEngine;
 /// Wall that costs 0.05 energy once per spawn. A player breaks it after a goal, or when the loose
 /// ball and the indicated unit are on opposite sides of it.
 /// </summary>
-public class WallUnit2CS : UnitRALNONO
+public class WallUnit2CS : UnitCS
 {
 	private const string PLAYERS_TAG = "Player";
 	private const string BALL_TAG = "Ball";

@@ -25,7 +25,7 @@ public class BallTests
 			play.Do("press 360 300", "drag 660 310", "release");
 			play.StepUntil(() => LvUIManager.LvState == PlayingState.End, 120);
 			Assert.Equal(BallStateType.OutLined, BallSCS.currentState);
-			Assert.True(Mathf.Abs(BallSCS.instance.currentPos.x) > LvFlowRALNONO.FEILD_HALF_WIDTH);
+			Assert.True(Mathf.Abs(BallSCS.instance.currentPos.x) > LvFlowCS.FEILD_HALF_WIDTH);
 			Assert.Contains("sound: Ref_Whistle_01", play.Do("step 1"));
 		}
 	}
@@ -48,7 +48,7 @@ public class BallTests
 	public void ABallTakenByADefenderEndsTheLevelWithTheCrowdsMiss()
 	{
 		using (Play play = new Play().StartLevel()) {
-			MMSCS.instance.ActivateUnit(UnitGroupType.Opp2, new Vector3(0f, 0.05f, BallSCS.instance.currentPos.z + 2f), UnitRALNONO.RoleType.None);
+			MMSCS.instance.ActivateUnit(UnitGroupType.Opp2, new Vector3(0f, 0.05f, BallSCS.instance.currentPos.z + 2f), UnitCS.RoleType.None);
 			play.StepUntil(() => LvUIManager.LvState == PlayingState.End, 120);
 			Assert.Equal(BallStateType.OppUnitOwned, BallSCS.currentState);
 			Assert.Equal(UnitGroupType.Opp2, BallSCS.occupationSide);
@@ -60,7 +60,7 @@ public class BallTests
 	public void AKickFromAKickZoneLobsOutOfReachWithTheYellowSignUntilItComesBackDown()
 	{
 		using (Play play = new Play().StartLevel()) {
-			MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(0f, 0.001f, BallSCS.instance.currentPos.z), UnitRALNONO.RoleType.None);
+			MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(0f, 0.001f, BallSCS.instance.currentPos.z), UnitCS.RoleType.None);
 			play.Do("press 360 300", "drag 360 400", "release");
 			play.StepUntil(() => BallSCS.currentState == BallStateType.Receive_IdleAir, 10);
 			IndexUnitSignCS sign = (IndexUnitSignCS)Object.FindObjectOfType(typeof(IndexUnitSignCS));

@@ -8,10 +8,10 @@ public class DefenderTests
 	public void AnOpp1DefenderTurnsToTheBallBehindHim()
 	{
 		using (Play play = new Play().StartLevel()) {
-			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 8f, 0.55f, -3f, UnitRALNONO.RoleType.Nomal);
+			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 8f, 0.55f, -3f, UnitCS.RoleType.Nomal);
 			play.Do("step 2");
-			Assert.Equal(UnitRALNONO.BehaviourType.RotatingUpward, opp.currentBehaviour);
-			play.StepUntil(() => opp.currentBehaviour == UnitRALNONO.BehaviourType.Default, 60);
+			Assert.Equal(UnitCS.BehaviourType.RotatingUpward, opp.currentBehaviour);
+			play.StepUntil(() => opp.currentBehaviour == UnitCS.BehaviourType.Default, 60);
 			Assert.Equal(1f, opp.transform.forward.z, 3);
 		}
 	}
@@ -20,7 +20,7 @@ public class DefenderTests
 	public void AnOpp1DefenderShiftsToBlockTheCarrier()
 	{
 		using (Play play = new Play().StartLevel()) {
-			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 5f, 0.55f, 10f, UnitRALNONO.RoleType.RightAttacker);
+			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 5f, 0.55f, 10f, UnitCS.RoleType.RightAttacker);
 			play.Do("step 60");
 			// Toward the ball's x plus his side's offset, 0.5.
 			Assert.InRange(opp.itsPos.x, 0.5f, 4f);
@@ -35,8 +35,8 @@ public class DefenderTests
 	public void AnOpp1DefenderSlidesAtTheCarrierInFrontOfHimAndTakesTheBall(string level, float slidingSpeed)
 	{
 		using (Play play = new Play().StartLevel(level)) {
-			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 0f, 0.55f, 8f, UnitRALNONO.RoleType.Nomal);
-			play.StepUntil(() => opp.currentBehaviour == UnitRALNONO.BehaviourType.Sliding, 300);
+			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 0f, 0.55f, 8f, UnitCS.RoleType.Nomal);
+			play.StepUntil(() => opp.currentBehaviour == UnitCS.BehaviourType.Sliding, 300);
 			float gap = opp.itsPos.z - BallSCS.instance.currentPos.z;
 			Assert.InRange(gap, 1f, 4f);
 			Assert.Equal(slidingSpeed, opp.unitVelocity.magnitude, 3);
@@ -50,15 +50,15 @@ public class DefenderTests
 	public void AnOpp1DefenderWhoseSlideMissedTakesTheBallWithHisNextSlide()
 	{
 		using (Play play = new Play().StartLevel()) {
-			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 0f, 0.55f, 8f, UnitRALNONO.RoleType.Nomal);
+			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 0f, 0.55f, 8f, UnitCS.RoleType.Nomal);
 			Transform carrier = Play.Unit<PlayerUnitCS>(0).transform;
-			play.StepUntil(() => opp.currentBehaviour == UnitRALNONO.BehaviourType.Sliding, 300);
+			play.StepUntil(() => opp.currentBehaviour == UnitCS.BehaviourType.Sliding, 300);
 			carrier.position += new Vector3(8f, 0f, 0f);
-			play.StepUntil(() => opp.currentBehaviour != UnitRALNONO.BehaviourType.Sliding, 90);
+			play.StepUntil(() => opp.currentBehaviour != UnitCS.BehaviourType.Sliding, 90);
 			Assert.Equal(BallStateType.PlayerUnitOwned, BallSCS.currentState);
 			carrier.position = opp.itsPos + new Vector3(0f, 0f, -4f);
-			play.StepUntil(() => opp.currentBehaviour == UnitRALNONO.BehaviourType.Sliding, 60);
-			play.StepUntil(() => BallSCS.currentState == BallStateType.OppUnitOwned || opp.currentBehaviour != UnitRALNONO.BehaviourType.Sliding, 90);
+			play.StepUntil(() => opp.currentBehaviour == UnitCS.BehaviourType.Sliding, 60);
+			play.StepUntil(() => BallSCS.currentState == BallStateType.OppUnitOwned || opp.currentBehaviour != UnitCS.BehaviourType.Sliding, 90);
 			Assert.Equal(UnitGroupType.Opp1, BallSCS.occupationSide);
 		}
 	}
@@ -67,7 +67,7 @@ public class DefenderTests
 	public void AnOpp1DefenderRunsForALooseBall()
 	{
 		using (Play play = new Play().StartLevel()) {
-			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 4f, 0.55f, 14f, UnitRALNONO.RoleType.Nomal);
+			OppUnit1CS opp = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, 4f, 0.55f, 14f, UnitCS.RoleType.Nomal);
 			play.Do("step 10", "press 360 300", "drag 360 420", "release");
 			play.StepUntil(() => BallSCS.currentState == BallStateType.NoOneOwned, 5);
 			play.Do("step 20");
@@ -87,7 +87,7 @@ public class DefenderTests
 			play.Do("release");
 			play.StepUntil(() => BallSCS.currentState == BallStateType.NoOneOwned, 5);
 			play.StepUntil(() => BallSCS.instance.GetVelocity().z == 0f, 60);
-			Assert.True(BallSCS.instance.currentPos.y > UnitRALNONO.NOMAL_UNIT_RADIUS);
+			Assert.True(BallSCS.instance.currentPos.y > UnitCS.NOMAL_UNIT_RADIUS);
 			Assert.Equal(BallStateType.NoOneOwned, BallSCS.currentState);
 			play.StepUntil(() => BallSCS.currentState == BallStateType.OppUnitOwned, 60);
 			Assert.Equal(UnitGroupType.Opp2, BallSCS.occupationSide);
@@ -121,7 +121,7 @@ public class DefenderTests
 			play.Do("step 1");
 			Vector3 at = other.itsPos;
 			play.Do("step 60");
-			Assert.Equal(UnitRALNONO.BehaviourType.Stoped, other.currentBehaviour);
+			Assert.Equal(UnitCS.BehaviourType.Stoped, other.currentBehaviour);
 			Assert.Equal(at, other.itsPos);
 		}
 	}
@@ -130,14 +130,14 @@ public class DefenderTests
 	public void AnOpp4DefenderBlocksFasterThanAnOpp1AndTakesTheBallWithoutSliding()
 	{
 		using (Play play = new Play().StartLevel()) {
-			OppUnit1CS opp1 = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, -5f, 0.55f, 12f, UnitRALNONO.RoleType.Nomal);
-			OppUnit4CS opp4 = Play.Place<OppUnit4CS>(UnitGroupType.Opp4, 5f, 0.55f, 12f, UnitRALNONO.RoleType.Nomal);
+			OppUnit1CS opp1 = Play.Place<OppUnit1CS>(UnitGroupType.Opp1, -5f, 0.55f, 12f, UnitCS.RoleType.Nomal);
+			OppUnit4CS opp4 = Play.Place<OppUnit4CS>(UnitGroupType.Opp4, 5f, 0.55f, 12f, UnitCS.RoleType.Nomal);
 			play.Do("step 30");
 			Assert.True(5f - opp4.itsPos.x > opp1.itsPos.x + 5f);
 			opp1.killObj();
 			play.StepUntil(() => BallSCS.currentState == BallStateType.OppUnitOwned, 600);
 			Assert.Equal(UnitGroupType.Opp4, BallSCS.occupationSide);
-			Assert.NotEqual(UnitRALNONO.BehaviourType.Sliding, opp4.currentBehaviour);
+			Assert.NotEqual(UnitCS.BehaviourType.Sliding, opp4.currentBehaviour);
 		}
 	}
 }

@@ -31,7 +31,7 @@ public class KeeperTests
 			Carry(0f, 66f);
 			Assert.Contains("trail red", play.Do("step 1", "press 360 300", "drag 360 420"));
 			play.Do("release");
-			play.StepUntil(() => Keeper.currentBehaviour == UnitRALNONO.BehaviourType.Swooping, 60);
+			play.StepUntil(() => Keeper.currentBehaviour == UnitCS.BehaviourType.Swooping, 60);
 			Assert.Equal("swoop", Keeper.GetComponent<Animator>().playedState);
 			play.StepUntil(() => LvUIManager.LvState == PlayingState.End, 60);
 			Assert.Equal(UnitGroupType.Opp0, BallSCS.occupationSide);
@@ -45,7 +45,7 @@ public class KeeperTests
 			Carry(0f, 66f);
 			Assert.Contains("trail red", play.Do("step 1", "press 360 300", "drag 395 420"));
 			play.Do("release");
-			play.StepUntil(() => Keeper.currentBehaviour == UnitRALNONO.BehaviourType.Leaping, 60);
+			play.StepUntil(() => Keeper.currentBehaviour == UnitCS.BehaviourType.Leaping, 60);
 			Assert.True(Keeper.unitVelocity.x > 0f);
 			Assert.Equal("LLJump", Keeper.GetComponent<Animator>().playedState);
 		}
@@ -57,11 +57,11 @@ public class KeeperTests
 		using (Play play = new Play().StartLevel()) {
 			Carry(3f, 78f);
 			play.Do("step 2");
-			Assert.Equal(UnitRALNONO.BehaviourType.Quiting, Keeper.currentBehaviour);
+			Assert.Equal(UnitCS.BehaviourType.Quiting, Keeper.currentBehaviour);
 			Vector3 at = Keeper.itsPos;
 			Carry(3f, 70f);
 			play.Do("step 60");
-			Assert.Equal(UnitRALNONO.BehaviourType.Quiting, Keeper.currentBehaviour);
+			Assert.Equal(UnitCS.BehaviourType.Quiting, Keeper.currentBehaviour);
 			Assert.Equal(at, Keeper.itsPos);
 		}
 	}

@@ -14,7 +14,7 @@ public class LevelTests
 	{
 		play.Do("click " + playButton);
 		List<string> lines = new List<string>();
-		HashSet<UnitRALNONO> seen = new HashSet<UnitRALNONO>(Play.Units(UnitGroupType.Players));
+		HashSet<UnitCS> seen = new HashSet<UnitCS>(Play.Units(UnitGroupType.Players));
 		for (int f = 0; f < frames; f++) {
 			play.Do(f == 0 ? "press 360 300" : f == 1 ? "release" : "step 1");
 			// The ball as the level script saw it in that frame's Update.
@@ -22,7 +22,7 @@ public class LevelTests
 			float postZ = MMSCS.instance.GetGoalLinePos().z;
 			List<string> groups = new List<string>();
 			for (UnitGroupType g = UnitGroupType.Opp1; g <= UnitGroupType.SpZone1; g++) {
-				foreach (UnitRALNONO u in Play.Units(g).Where(u => seen.Add(u))) {
+				foreach (UnitCS u in Play.Units(g).Where(u => seen.Add(u))) {
 					if (!groups.Contains(g.ToString()))
 						groups.Add(g.ToString());
 					float z = u.itsPos.z;
@@ -31,7 +31,7 @@ public class LevelTests
 					Assert.False(z >= postZ - band && z < postZ + 10.68f, g + " at " + z + " in the post's band");
 				}
 			}
-			foreach (UnitRALNONO u in Play.Units(UnitGroupType.Players).Where(u => seen.Add(u)))
+			foreach (UnitCS u in Play.Units(UnitGroupType.Players).Where(u => seen.Add(u)))
 				groups.Insert(0, "Players");
 			if (groups.Count > 0)
 				lines.Add(string.Join("+", groups));
@@ -47,7 +47,7 @@ public class LevelTests
 				"Opp2+LineSign", "Opp1", "Opp1", "Opp3+LineSign", "Players+SpZone0", "Opp3+LineSign",
 			}, PlacedLines(play, "DoPlay1BtnClick", 900, 7.12f));
 			// LOpp1, then ROpp1: each starts on its side.
-			List<UnitRALNONO> opp1 = Play.Units(UnitGroupType.Opp1).OrderBy(u => u.itsPos.z).ToList();
+			List<UnitCS> opp1 = Play.Units(UnitGroupType.Opp1).OrderBy(u => u.itsPos.z).ToList();
 			Assert.True(opp1[0].itsPos.x < opp1[1].itsPos.x);
 		}
 	}
@@ -77,9 +77,9 @@ public class LevelTests
 	{
 		using (Play play = new Play().StartLevel()) {
 			Assert.Equal(1, MMSCS.instance.GetGenedUnitNum(UnitGroupType.Opp0));
-			Assert.Equal(-1, MMSCS.instance.ActivateUnit(UnitGroupType.Opp0, new Vector3(0f, 0.5f, 30f), UnitRALNONO.RoleType.None));
+			Assert.Equal(-1, MMSCS.instance.ActivateUnit(UnitGroupType.Opp0, new Vector3(0f, 0.5f, 30f), UnitCS.RoleType.None));
 			Assert.Equal(1, MMSCS.instance.GetGenedUnitNum(UnitGroupType.Opp0));
-			Assert.Equal(-1, MMSCS.instance.ActivateUnit(UnitGroupType.Block1, new Vector3(0f, 0f, 30f), UnitRALNONO.RoleType.None));
+			Assert.Equal(-1, MMSCS.instance.ActivateUnit(UnitGroupType.Block1, new Vector3(0f, 0f, 30f), UnitCS.RoleType.None));
 		}
 	}
 
@@ -112,7 +112,7 @@ public class LevelTests
 	{
 		using (Play play = new Play().StartLevel()) {
 			play.Do("step 1");
-			List<UnitRALNONO> signs = Play.Units(UnitGroupType.LineSign).OrderBy(s => s.itsPos.x).ToList();
+			List<UnitCS> signs = Play.Units(UnitGroupType.LineSign).OrderBy(s => s.itsPos.x).ToList();
 			Assert.Equal(2, signs.Count);
 			Assert.Equal(1f, signs[0].transform.localScale.x);
 			Assert.Equal(-1f, signs[1].transform.localScale.x);

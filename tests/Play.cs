@@ -56,19 +56,19 @@ public sealed class Play : IDisposable
 	}
 
 	/// <summary>The active units of a group, read from MMSCS's pool.</summary>
-	public static List<UnitRALNONO> Units(UnitGroupType group)
+	public static List<UnitCS> Units(UnitGroupType group)
 	{
 		GameObject[][] pools = (GameObject[][])typeof(MMSCS).GetField("_unitGOs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MMSCS.instance);
-		return pools[(int)group].Where(go => go.activeSelf).Select(go => go.GetComponent<UnitRALNONO>()).ToList();
+		return pools[(int)group].Where(go => go.activeSelf).Select(go => go.GetComponent<UnitCS>()).ToList();
 	}
 
-	public static T Unit<T>(int index) where T : UnitRALNONO
+	public static T Unit<T>(int index) where T : UnitCS
 	{
 		GameObject[][] pools = (GameObject[][])typeof(MMSCS).GetField("_unitGOs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MMSCS.instance);
 		return pools.SelectMany(p => p).Select(go => go.GetComponent<T>()).Where(u => u != null).ElementAt(index);
 	}
 
-	public static T Place<T>(UnitGroupType group, float x, float y, float dz, UnitRALNONO.RoleType role = UnitRALNONO.RoleType.None) where T : UnitRALNONO
+	public static T Place<T>(UnitGroupType group, float x, float y, float dz, UnitCS.RoleType role = UnitCS.RoleType.None) where T : UnitCS
 	{
 		int index = MMSCS.instance.ActivateUnit(group, new Vector3(x, y, BallSCS.instance.currentPos.z + dz), role);
 		return Unit<T>(index);

@@ -40,7 +40,7 @@ public class TouchTests
 	{
 		using (Play play = new Play().StartLevel()) {
 			float ballZ = BallSCS.instance.currentPos.z;
-			int mate = MMSCS.instance.ActivateUnit(UnitGroupType.Players, new Vector3(2f, 0.55f, ballZ + 15f), UnitRALNONO.RoleType.None);
+			int mate = MMSCS.instance.ActivateUnit(UnitGroupType.Players, new Vector3(2f, 0.55f, ballZ + 15f), UnitCS.RoleType.None);
 			Assert.Contains("trail white", play.Do("press 360 300", "drag 378 435"));
 			play.Do("release");
 			play.StepUntil(() => BallSCS.currentState == BallStateType.NoOneOwned, 5);

@@ -50,7 +50,7 @@ public class WallTests
 			// Block1's pool is empty, so no level places it: one is made from its prefab.
 			GameObject block = (GameObject)Object.Instantiate(Resources.Load("UNIT/Block1"));
 			block.transform.position = BallSCS.instance.currentPos + new Vector3(0f, -0.2f, 2f);
-			block.GetComponent<WallUnit1CS>().Init(UnitGroupType.Block1, 0, UnitRALNONO.RoleType.None);
+			block.GetComponent<WallUnit1CS>().Init(UnitGroupType.Block1, 0, UnitCS.RoleType.None);
 			BallSCS.instance.DoEnergeUpOrDown(-0.5f);
 			play.StepUntil(() => LvUIManager.instance.currentScore > 0, 120);
 			Assert.Equal(0.7f, BallSCS.instance.currentEnerge, 3);

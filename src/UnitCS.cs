@@ -4,7 +4,7 @@ using UnityEngine;
 /// Base for all field pieces. Init must run after Awake, since it reads _itsT, and it then calls
 /// the subclass InitGO; Update stops once killObj has run.
 /// </summary>
-public abstract class UnitRALNONO : MonoBehaviour 
+public abstract class UnitCS : MonoBehaviour 
 {
 	public const float NOMAL_UNIT_RADIUS = 0.4f;
 	public const float LIMIT_DIST_OF_PASS = 35.0f;

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// Level Management (UI-composition ,resource, flow of each level)
 ///
 /// </summary>
-public abstract class LvFlowRALNONO : MonoBehaviour
+public abstract class LvFlowCS : MonoBehaviour
 {
 	protected static int		_currentLV = 0;
     public static int			currentLv		{ get { return _currentLV; } } 
@@ -94,17 +94,17 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 	//============================================
 	protected void GenOpp1Unit(GLine newLine, float posZ) {
 		float posX = 0.0f;
-		UnitRALNONO.RoleType roleType = UnitRALNONO.RoleType.Nomal;
+		UnitCS.RoleType roleType = UnitCS.RoleType.Nomal;
 		// Only LOpp1 and ROpp1 get a side and a role; Opp1 and COpp1 stay at x = 0 with the Nomal
 		// role.
 		switch(newLine) {
 		case GLine.LOpp1:
 			posX		= UnityEngine.Random.Range(-11.5f, -2.5f);
-			roleType	= UnitRALNONO.RoleType.LeftAttacker;
+			roleType	= UnitCS.RoleType.LeftAttacker;
 			break;
 		case GLine.ROpp1:
 			posX = UnityEngine.Random.Range(1.5f, 10.5f);
-			roleType	= UnitRALNONO.RoleType.RightAttacker;
+			roleType	= UnitCS.RoleType.RightAttacker;
 			break;
 		}
 		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp1, new Vector3(posX, 0.55f, posZ), roleType);
@@ -122,7 +122,7 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 		bool	isSignPosted = false;
 
 		for (int i = 0; i < count; i++) {
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp2, new Vector3(posX, UNIT_LAY_POS_Y, posZ), UnitRALNONO.RoleType.None);
+			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp2, new Vector3(posX, UNIT_LAY_POS_Y, posZ), UnitCS.RoleType.None);
 			posX += minGap;
 			
 			if (idxActivated >= 0)
@@ -130,10 +130,10 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 		}
 		
 		if (isSignPosted) {
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitRALNONO.RoleType.None);
+			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.None);
 			// posX has already stepped one gap past the last unit, so subtracting minGap puts the
 			// sign at the last unit's edge.
-			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitRALNONO.RoleType.ReverseXScale);
+			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.ReverseXScale);
 		}
 	}
 	
@@ -150,7 +150,7 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 
 		
 		for (int i = 0; i < count; i++) {
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp3, new Vector3(posX, 0.35f, posZ), UnitRALNONO.RoleType.None);
+			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp3, new Vector3(posX, 0.35f, posZ), UnitCS.RoleType.None);
 			posX += minGap;
 			
 			if (idxActivated >= 0)
@@ -159,22 +159,22 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 		
 		if (isSignPosted) {
 			// The signs sit 5 units beyond each end of the row.
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - offset - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitRALNONO.RoleType.None);
-			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX + offset - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitRALNONO.RoleType.ReverseXScale);
+			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - offset - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.None);
+			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX + offset - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.ReverseXScale);
 		}
 	}
 	
 	protected void GenOpp4Unit(GLine newLine, float posZ) {
 		float posX = 0.0f;
-		UnitRALNONO.RoleType roleType = UnitRALNONO.RoleType.Nomal;
+		UnitCS.RoleType roleType = UnitCS.RoleType.Nomal;
 		switch(newLine) {
 		case GLine.LOpp4:
 			posX		= UnityEngine.Random.Range(-11.5f, -2.5f);
-			roleType	= UnitRALNONO.RoleType.LeftAttacker;
+			roleType	= UnitCS.RoleType.LeftAttacker;
 			break;
 		case GLine.ROpp4:
 			posX = UnityEngine.Random.Range(1.5f, 10.5f);
-			roleType	= UnitRALNONO.RoleType.RightAttacker;
+			roleType	= UnitCS.RoleType.RightAttacker;
 			break;
 		}
 		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp4, new Vector3(posX, 0.55f, posZ), roleType);
@@ -183,12 +183,12 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 	protected void GenPlayerUnit(float posZ) {
 		Vector3 pos = new Vector3(0, 0.55f, posZ);
 		pos.x = UnityEngine.Random.Range(-7.0f, 7.0f);
-		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Players, pos, UnitRALNONO.RoleType.None);
+		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Players, pos, UnitCS.RoleType.None);
 
 		// The zone under the teammate is placed only when the teammate itself was activated.
 		if (idxActivated >= 0) {
 			pos.y = 0.001f;
-			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone0, pos, UnitRALNONO.RoleType.Nomal);
+			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone0, pos, UnitCS.RoleType.Nomal);
 		}
 	}
 
@@ -221,14 +221,14 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 		}
 
 		for (int i = 0; i < maxCount; i++) {
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Block2, new Vector3(posX, UNIT_LAY_POS_Y, posZ), UnitRALNONO.RoleType.None);
+			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Block2, new Vector3(posX, UNIT_LAY_POS_Y, posZ), UnitCS.RoleType.None);
 			posX += minGap;
 		}
 	}
 	
 	protected void GenSpZone(float posZ) {
-		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(-6.5f, 0.001f, posZ), UnitRALNONO.RoleType.None);
-		idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(6.5f, 0.001f, posZ), UnitRALNONO.RoleType.None);
+		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(-6.5f, 0.001f, posZ), UnitCS.RoleType.None);
+		idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(6.5f, 0.001f, posZ), UnitCS.RoleType.None);
 	}
 	
 
@@ -249,7 +249,7 @@ public abstract class LvFlowRALNONO : MonoBehaviour
 			float tmpPos = _nextGoalPostPosZ;
 			_currGoalPostPosZ	= tmpPos;
 			MMSCS.instance.ResetGoalPost(new Vector3(0.0f, 0.01f, tmpPos));
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp0, new Vector3(0.0f, 0.5f, tmpPos - 2.0f), UnitRALNONO.RoleType.None);
+			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp0, new Vector3(0.0f, 0.5f, tmpPos - 2.0f), UnitCS.RoleType.None);
 			
 			_nextGoalPostPosZ	= tmpPos + _distZBetweenGoalPost;
 			_distZBetweenGoalPost += DELTA_DIST_Z_BTWEEN_GOALPOSTS;
