@@ -59,12 +59,12 @@ public class OppUnit1CS : UnitCS
 
 	private void Awake()
 	{
-		_itsT = base.transform;
-		Rigidbody component = GetComponent<Rigidbody>();
-		if (component)
+		_itsT = transform;
+		Rigidbody rb = GetComponent<Rigidbody>();
+		if (rb)
 		{
-			_itsR = component;
-			component = null;
+			_itsR = rb;
+			rb = null;
 		}
 		_anim = GetComponent<Animator>();
 	}
@@ -95,7 +95,6 @@ public class OppUnit1CS : UnitCS
 		// value.
 		Vector3 currentPos = BallSCS.instance.currentPos;
 		Vector3 position = _itsT.position;
-		float z = MMSCS.instance.GetGoalLinePos().z;
 		if (BallSCS.currentState == BallStateType.OutLined)
 		{
 			StopMoving();
@@ -185,8 +184,8 @@ public class OppUnit1CS : UnitCS
 			// While sliding, reach is measured from the leg, not the body, and stops once
 			// _disableToCatchBall is set late in the slide.
 			Vector3 position = _TSlidingLeg.position;
-			float num = Vector3.SqrMagnitude(position - ballPos);
-			if (num <= CATCH_RANGE_AT_SLIDING * CATCH_RANGE_AT_SLIDING && !_disableToCatchBall)
+			float sqrDist = Vector3.SqrMagnitude(position - ballPos);
+			if (sqrDist <= CATCH_RANGE_AT_SLIDING * CATCH_RANGE_AT_SLIDING && !_disableToCatchBall)
 			{
 				result = true;
 			}
@@ -303,31 +302,31 @@ public class OppUnit1CS : UnitCS
 			return;
 		}
 		_moveVelocity.x = 0f;
-		float num = ballPos.x + _blockOffsetX - itsPos.x;
-		float num2 = num;
-		if (num2 > 1f)
+		float diffX = ballPos.x + _blockOffsetX - itsPos.x;
+		float dirX = diffX;
+		if (dirX > 1f)
 		{
-			num2 = 1f;
+			dirX = 1f;
 		}
-		if (num2 < -1f)
+		if (dirX < -1f)
 		{
-			num2 = -1f;
+			dirX = -1f;
 		}
 		// Closeness factor: ball 20 units away gives 0.5, 10 away gives 1, capped at 1, so the
 		// shift gets stronger as the carrier nears.
-		float num3 = (20f - (itsPos.z - ballPos.z)) * 0.05f + 0.5f;
-		if (num3 > 1f)
+		float closeness = (20f - (itsPos.z - ballPos.z)) * 0.05f + 0.5f;
+		if (closeness > 1f)
 		{
-			num3 = 1f;
+			closeness = 1f;
 		}
 		// Beyond 15 units sideways the shift runs at half speed.
-		if (num <= 15f && num >= -15f)
+		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = num2 * 4.5f * num3;
+			_moveVelocity.x = dirX * 4.5f * closeness;
 		}
 		else
 		{
-			_moveVelocity.x = num2 * 4.5f * 0.5f * num3;
+			_moveVelocity.x = dirX * 4.5f * 0.5f * closeness;
 		}
 	}
 
@@ -346,14 +345,14 @@ public class OppUnit1CS : UnitCS
 			Vector3 unitVelocity = MMSCS.instance.GetUnitVelocity(UnitGroupType.Players, BallSCS.occupationUnit);
 			// Time for the slide to close the gap, used to lead the carrier: gap 3, slide 6,
 			// carrier z speed -1 gives 0.6 seconds.
-			float num = (itsPos.z - ballPos.z) / (_slidingSpeed + unitVelocity.z);
-			Vector3 vector = ballPos;
-			vector.z += unitVelocity.z * num;
-			vector.x += unitVelocity.x * num;
-			Vector3 vector2 = vector - itsPos;
-			vector2.y = 0f;
-			vector2.Normalize();
-			_moveVelocity = vector2 * _slidingSpeed;
+			float slideTime = (itsPos.z - ballPos.z) / (_slidingSpeed + unitVelocity.z);
+			Vector3 aimPos = ballPos;
+			aimPos.z += unitVelocity.z * slideTime;
+			aimPos.x += unitVelocity.x * slideTime;
+			Vector3 slideDir = aimPos - itsPos;
+			slideDir.y = 0f;
+			slideDir.Normalize();
+			_moveVelocity = slideDir * _slidingSpeed;
 			if (_playingState == RoleType.LeftAttacker)
 			{
 				_anim.Play("C_leftSliding");
@@ -385,28 +384,28 @@ public class OppUnit1CS : UnitCS
 			_moveVelocity = Vector3.zero;
 			return;
 		}
-		Vector3 a = ballPos;
+		Vector3 aimPos = ballPos;
 		Vector3 velocity = BallSCS.instance.GetVelocity();
 		// For a ball moving up z at speed 1 or more, aims at the x where it will cross this unit's
 		// z; a slower ball is chased at its current x.
 		if (velocity.z >= 1f)
 		{
-			float num = (itsPos.z - ballPos.z) / velocity.z;
-			a = ballPos + velocity * num;
+			float crossTime = (itsPos.z - ballPos.z) / velocity.z;
+			aimPos = ballPos + velocity * crossTime;
 		}
-		float num2 = a.x - itsPos.x;
-		float num3 = num2;
-		if (num2 > 1f)
+		float diffX = aimPos.x - itsPos.x;
+		float dirX = diffX;
+		if (diffX > 1f)
 		{
-			num3 = 1f;
+			dirX = 1f;
 		}
-		if (num2 < -1f)
+		if (diffX < -1f)
 		{
-			num3 = -1f;
+			dirX = -1f;
 		}
-		if (num2 <= 15f && num2 >= -15f)
+		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = num3 * 4.5f;
+			_moveVelocity.x = dirX * 4.5f;
 		}
 		else
 		{
@@ -463,12 +462,11 @@ public class OppUnit1CS : UnitCS
 	/// </summary>
 	private void PresetBehave()
 	{
-		Vector3 forward = _itsT.forward;
-		_cachedForward = forward;
-		Vector3 vector = BallSCS.instance.currentPos - _itsT.position;
-		vector.y = 0f;
-		_distXWithB = Mathf.Abs(vector.x);
-		_currSqdLenBUFront = Vector3.SqrMagnitude(vector);
+		_cachedForward = _itsT.forward;
+		Vector3 toBallDir = BallSCS.instance.currentPos - _itsT.position;
+		toBallDir.y = 0f;
+		_distXWithB = Mathf.Abs(toBallDir.x);
+		_currSqdLenBUFront = Vector3.SqrMagnitude(toBallDir);
 	}
 
 	protected override void InitGO()

@@ -9,7 +9,7 @@ public class OppUnit2CS : UnitCS
 
 	private void Awake()
 	{
-		_itsT = base.transform;
+		_itsT = transform;
 	}
 
 	private void Behave()
@@ -22,11 +22,11 @@ public class OppUnit2CS : UnitCS
 			{
 				return;
 			}
-			Vector3 a = position;
+			Vector3 flatPos = position;
 			// Height is matched to the ball, so reach 1 is measured on the flat.
-			a.y = currentPos.y;
-			float num = Vector3.SqrMagnitude(a - currentPos);
-			if (num <= 1f)
+			flatPos.y = currentPos.y;
+			float sqrDist = Vector3.SqrMagnitude(flatPos - currentPos);
+			if (sqrDist <= 1f)
 			{
 				if (currentPos.y > NOMAL_UNIT_RADIUS)
 				{

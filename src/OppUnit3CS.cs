@@ -29,22 +29,22 @@ public class OppUnit3CS : UnitCS
 
 	private void Awake()
 	{
-		_itsT = base.transform;
-		Rigidbody component = GetComponent<Rigidbody>();
-		if (component)
+		_itsT = transform;
+		Rigidbody rb = GetComponent<Rigidbody>();
+		if (rb)
 		{
-			_itsR = component;
-			component = null;
+			_itsR = rb;
+			rb = null;
 		}
-		BoxCollider component2 = GetComponent<BoxCollider>();
+		BoxCollider boxCollider = GetComponent<BoxCollider>();
 		// Fallback size used when no BoxCollider is found.
 		_colliderSize = new Vector3(1f, 2f, 1f);
 		_colliderCenter = Vector3.zero;
-		if (component2)
+		if (boxCollider)
 		{
-			_colliderCenter = component2.center;
-			_colliderSize = component2.size;
-			component2 = null;
+			_colliderCenter = boxCollider.center;
+			_colliderSize = boxCollider.size;
+			boxCollider = null;
 		}
 		_anim = GetComponent<Animator>();
 	}
@@ -125,8 +125,8 @@ public class OppUnit3CS : UnitCS
 			return false;
 		}
 		Vector3 position = _itsT.position;
-		float num = Mathf.Abs(position.x - currentPos.x);
-		if (num < _colliderSize.x * 0.5f && currentPos.z >= position.z - _colliderSize.z * 0.5f && currentPos.z <= position.z + _colliderSize.z * 0.5f)
+		float distX = Mathf.Abs(position.x - currentPos.x);
+		if (distX < _colliderSize.x * 0.5f && currentPos.z >= position.z - _colliderSize.z * 0.5f && currentPos.z <= position.z + _colliderSize.z * 0.5f)
 		{
 			if (currentPos.y > NOMAL_UNIT_RADIUS)
 			{

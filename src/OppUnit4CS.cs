@@ -43,12 +43,12 @@ public class OppUnit4CS : UnitCS
 
 	private void Awake()
 	{
-		_itsT = base.transform;
-		Rigidbody component = GetComponent<Rigidbody>();
-		if (component)
+		_itsT = transform;
+		Rigidbody rb = GetComponent<Rigidbody>();
+		if (rb)
 		{
-			_itsR = component;
-			component = null;
+			_itsR = rb;
+			rb = null;
 		}
 		_anim = GetComponent<Animator>();
 	}
@@ -73,7 +73,6 @@ public class OppUnit4CS : UnitCS
 		}
 		Vector3 currentPos = BallSCS.instance.currentPos;
 		Vector3 position = _itsT.position;
-		float z = MMSCS.instance.GetGoalLinePos().z;
 		if (BallSCS.currentState == BallStateType.OutLined)
 		{
 			StopMoving();
@@ -255,38 +254,38 @@ public class OppUnit4CS : UnitCS
 			_blockOffsetX = 0f;
 		}
 		// Clamped gap from 1 to 11; it is not read below.
-		float num = itsPos.z - ballPos.z - 1.5f;
-		if (num < 1f)
+		float gapZ = itsPos.z - ballPos.z - 1.5f;
+		if (gapZ < 1f)
 		{
-			num = 1f;
+			gapZ = 1f;
 		}
-		if (num > 11f)
+		if (gapZ > 11f)
 		{
-			num = 11f;
+			gapZ = 11f;
 		}
-		float num2 = ballPos.x + _blockOffsetX - itsPos.x;
-		float num3 = num2;
-		if (num3 > 1f)
+		float diffX = ballPos.x + _blockOffsetX - itsPos.x;
+		float dirX = diffX;
+		if (dirX > 1f)
 		{
-			num3 = 1f;
+			dirX = 1f;
 		}
-		if (num3 < -1f)
+		if (dirX < -1f)
 		{
-			num3 = -1f;
+			dirX = -1f;
 		}
 		// Closeness factor: 20 away gives 0.5, 10 or nearer gives 1.
-		float num4 = (20f - (itsPos.z - ballPos.z)) * 0.05f + 0.5f;
-		if (num4 > 1f)
+		float closeness = (20f - (itsPos.z - ballPos.z)) * 0.05f + 0.5f;
+		if (closeness > 1f)
 		{
-			num4 = 1f;
+			closeness = 1f;
 		}
-		if (num2 <= 15f && num2 >= -15f)
+		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = num3 * 6f * num4;
+			_moveVelocity.x = dirX * 6f * closeness;
 		}
 		else
 		{
-			_moveVelocity.x = num3 * 6f * 0.5f * num4;
+			_moveVelocity.x = dirX * 6f * 0.5f * closeness;
 		}
 		// Keeps blocking inside x -12 to 12.
 		RestrictPosX(itsPos.x);
@@ -304,27 +303,27 @@ public class OppUnit4CS : UnitCS
 			_moveVelocity = Vector3.zero;
 			return;
 		}
-		Vector3 a = ballPos;
+		Vector3 aimPos = ballPos;
 		Vector3 velocity = BallSCS.instance.GetVelocity();
 		// For a ball moving up z at speed 1 or more, aims where it will cross this unit's z.
 		if (velocity.z >= 1f)
 		{
-			float num = (itsPos.z - ballPos.z) / velocity.z;
-			a = ballPos + velocity * num;
+			float crossTime = (itsPos.z - ballPos.z) / velocity.z;
+			aimPos = ballPos + velocity * crossTime;
 		}
-		float num2 = a.x - itsPos.x;
-		float num3 = num2;
-		if (num2 > 1f)
+		float diffX = aimPos.x - itsPos.x;
+		float dirX = diffX;
+		if (diffX > 1f)
 		{
-			num3 = 1f;
+			dirX = 1f;
 		}
-		if (num2 < -1f)
+		if (diffX < -1f)
 		{
-			num3 = -1f;
+			dirX = -1f;
 		}
-		if (num2 <= 15f && num2 >= -15f)
+		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = num3 * 6f;
+			_moveVelocity.x = dirX * 6f;
 		}
 		else
 		{
@@ -347,12 +346,11 @@ public class OppUnit4CS : UnitCS
 
 	private void PresetBehave()
 	{
-		Vector3 forward = _itsT.forward;
-		_cachedForward = forward;
-		Vector3 vector = BallSCS.instance.currentPos - _itsT.position;
-		vector.y = 0f;
-		_distXWithB = Mathf.Abs(vector.x);
-		_currSqdLenBUFront = Vector3.SqrMagnitude(vector);
+		_cachedForward = _itsT.forward;
+		Vector3 toBallDir = BallSCS.instance.currentPos - _itsT.position;
+		toBallDir.y = 0f;
+		_distXWithB = Mathf.Abs(toBallDir.x);
+		_currSqdLenBUFront = Vector3.SqrMagnitude(toBallDir);
 	}
 
 	protected override void InitGO()
