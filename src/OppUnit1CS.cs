@@ -100,7 +100,7 @@ public class OppUnit1CS : UnitCS
 			StopMoving();
 			if (_currentAnim != U_AnimationType.Stoped)
 			{
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
@@ -109,7 +109,7 @@ public class OppUnit1CS : UnitCS
 			BallSCS.instance.DoOwnBall(_groupId, _unitId);
 			if (_currentAnim != U_AnimationType.Sliding && _currentAnim != U_AnimationType.Stoped)
 			{
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
@@ -190,7 +190,7 @@ public class OppUnit1CS : UnitCS
 				result = true;
 			}
 		}
-		else if (_currSqdLenBUFront <= 0.36f)
+		else if (_currSqdLenBUFront <= CATCH_RANGE * CATCH_RANGE)
 		{
 			if (ballPos.y > NOMAL_UNIT_RADIUS)
 			{
@@ -200,7 +200,7 @@ public class OppUnit1CS : UnitCS
 			}
 			result = true;
 			// A small negative z keeps the unit facing down the field after the catch.
-			_moveVelocity.z = -0.001f;
+			_moveVelocity.z = NOMAL_VELOCITY_DOWN_Z;
 		}
 		return result;
 	}
@@ -215,7 +215,7 @@ public class OppUnit1CS : UnitCS
 		{
 			if (_currentAnim != U_AnimationType.RightMoving)
 			{
-				_anim.Play("C_rightRun");
+				_anim.Play(C_RIGHT_MOVE);
 				_currentAnim = U_AnimationType.RightMoving;
 			}
 		}
@@ -223,13 +223,13 @@ public class OppUnit1CS : UnitCS
 		{
 			if (_currentAnim != U_AnimationType.LeftMoving)
 			{
-				_anim.Play("C_leftRun");
+				_anim.Play(C_LEFT_MOVE);
 				_currentAnim = U_AnimationType.LeftMoving;
 			}
 		}
 		else if (_currentAnim != U_AnimationType.Stoped)
 		{
-			_anim.Play("C_Anim");
+			_anim.Play(C_STAND);
 			_currentAnim = U_AnimationType.Stoped;
 		}
 	}
@@ -238,9 +238,9 @@ public class OppUnit1CS : UnitCS
 	{
 		// A tiny negative z gives a valid downward facing without adding real movement.
 		_itsT.forward = new Vector3(0f, 0f, -0.001f);
-		_moveVelocity = new Vector3(0f, 0f, -0.001f);
+		_moveVelocity = new Vector3(0f, 0f, NOMAL_VELOCITY_DOWN_Z);
 		_currentBehaviour = BehaviourType.Default;
-		_anim.Play("C_Anim");
+		_anim.Play(C_STAND);
 		_currentAnim = U_AnimationType.Stoped;
 	}
 
@@ -251,7 +251,7 @@ public class OppUnit1CS : UnitCS
 		{
 			// Turns at up to 10 radians per second; the behaviour returns to Default only when z
 			// reaches exactly -1 or 1.
-			_cachedForward = Vector3.RotateTowards(_cachedForward, -Vector3.forward, 10f * Time.deltaTime, 0f);
+			_cachedForward = Vector3.RotateTowards(_cachedForward, -Vector3.forward, DEFAULT_ROTATE_SPEED * Time.deltaTime, 0f);
 			_cachedForward.y = 0f;
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z <= -1f)
@@ -261,7 +261,7 @@ public class OppUnit1CS : UnitCS
 		}
 		if (_currentBehaviour == BehaviourType.RotatingUpward)
 		{
-			_cachedForward = Vector3.RotateTowards(_cachedForward, Vector3.forward, 10f * Time.deltaTime, 0f);
+			_cachedForward = Vector3.RotateTowards(_cachedForward, Vector3.forward, DEFAULT_ROTATE_SPEED * Time.deltaTime, 0f);
 			_cachedForward.y = 0f;
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z >= 1f)
@@ -283,7 +283,7 @@ public class OppUnit1CS : UnitCS
 			if (_currentBehaviour != BehaviourType.Stoped)
 			{
 				_moveVelocity = Vector3.zero;
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 			}
 			_currentBehaviour = BehaviourType.Stoped;
@@ -322,11 +322,11 @@ public class OppUnit1CS : UnitCS
 		// Beyond 15 units sideways the shift runs at half speed.
 		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = dirX * 4.5f * closeness;
+			_moveVelocity.x = dirX * NOMAL_VELOCITY_X * closeness;
 		}
 		else
 		{
-			_moveVelocity.x = dirX * 4.5f * 0.5f * closeness;
+			_moveVelocity.x = dirX * NOMAL_VELOCITY_X * 0.5f * closeness;
 		}
 	}
 
@@ -336,7 +336,7 @@ public class OppUnit1CS : UnitCS
 	/// </summary>
 	private bool Behave_DecideToSlideZ(Vector3 ballPos, Vector3 itsPos)
 	{
-		if (itsPos.z < ballPos.z + 1f || itsPos.z > ballPos.z + 4f)
+		if (itsPos.z < ballPos.z + 1f || itsPos.z > ballPos.z + SLIDING_START_DIST)
 		{
 			return false;
 		}
@@ -355,11 +355,11 @@ public class OppUnit1CS : UnitCS
 			_moveVelocity = slideDir * _slidingSpeed;
 			if (_playingState == RoleType.LeftAttacker)
 			{
-				_anim.Play("C_leftSliding");
+				_anim.Play(C_L_SLIDING);
 			}
 			else
 			{
-				_anim.Play("C_rightSliding");
+				_anim.Play(C_R_SLIDING);
 			}
 			_currentAnim = U_AnimationType.Sliding;
 			_disableToCatchBall = false;
@@ -405,7 +405,7 @@ public class OppUnit1CS : UnitCS
 		}
 		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = dirX * 4.5f;
+			_moveVelocity.x = dirX * NOMAL_VELOCITY_X;
 		}
 		else
 		{
@@ -433,25 +433,25 @@ public class OppUnit1CS : UnitCS
 	/// </summary>
 	private IEnumerator ProcessSliding()
 	{
-		yield return new WaitForSeconds(1.25f * 0.75f);
+		yield return new WaitForSeconds(ANIM_SLIDING_TIME * 0.75f);
 		if (_currentBehaviour == BehaviourType.Sliding)
 		{
 			_disableToCatchBall = true;
 		}
-		yield return new WaitForSeconds(1.25f * 0.25f);
+		yield return new WaitForSeconds(ANIM_SLIDING_TIME * 0.25f);
 		if (_currentBehaviour == BehaviourType.Sliding)
 		{
 			if (BallSCS.currentState == BallStateType.OppUnitOwned)
 			{
 				_currentBehaviour = BehaviourType.Default;
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 				StopMoving();
 			}
 			else
 			{
 				_currentBehaviour = BehaviourType.Default;
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
@@ -485,9 +485,9 @@ public class OppUnit1CS : UnitCS
 		{
 			_blockOffsetX = 0.5f;
 		}
-		_slidingSpeed = 5f;
-		// Every level other than 2 slides one unit faster.
-		if (LvFlowCS.currentLv != 2)
+		_slidingSpeed = SLIDING_SPEED;
+		// Every level other than LvFlow1CS's slides one unit faster.
+		if (LvFlowCS.currentLv != LvFlow1CS.CurrentLvNum)
 		{
 			_slidingSpeed += 1f;
 		}

@@ -26,7 +26,7 @@ public class OppUnit2CS : UnitCS
 			// Height is matched to the ball, so reach 1 is measured on the flat.
 			flatPos.y = currentPos.y;
 			float sqrDist = Vector3.SqrMagnitude(flatPos - currentPos);
-			if (sqrDist <= 1f)
+			if (sqrDist <= CATCH_RANGE * CATCH_RANGE)
 			{
 				if (currentPos.y > NOMAL_UNIT_RADIUS)
 				{

@@ -79,17 +79,17 @@ public class OppUnit3CS : UnitCS
 		// speed 6.
 		if (x >= _startPosX + 5f)
 		{
-			_moveVelocity = new Vector3(-6f, 0f, 0f);
+			_moveVelocity = new Vector3(-VELOCITY_X, 0f, 0f);
 		}
 		if (x <= _startPosX - 5f)
 		{
-			_moveVelocity = new Vector3(6f, 0f, 0f);
+			_moveVelocity = new Vector3(VELOCITY_X, 0f, 0f);
 		}
 		if (_moveVelocity.x < 0f)
 		{
 			if (_currentAnim != U_AnimationType.LeftMoving)
 			{
-				_anim.Play("LeftGo");
+				_anim.Play(C_LEFT_GO);
 				_currentAnim = U_AnimationType.LeftMoving;
 			}
 		}
@@ -97,13 +97,13 @@ public class OppUnit3CS : UnitCS
 		{
 			if (_currentAnim != U_AnimationType.RightMoving)
 			{
-				_anim.Play("RightGo");
+				_anim.Play(C_RIGHT_GO);
 				_currentAnim = U_AnimationType.RightMoving;
 			}
 		}
 		else if (_currentAnim != U_AnimationType.Default)
 		{
-			_anim.Play("AnimOpp3");
+			_anim.Play(C_STAND);
 			_currentAnim = U_AnimationType.Default;
 		}
 	}
@@ -142,7 +142,7 @@ public class OppUnit3CS : UnitCS
 	protected override void InitGO()
 	{
 		// Starts moving right at patrol speed; rotated 180 degrees to face down the field.
-		_moveVelocity = new Vector3(6f, 0f, 0f);
+		_moveVelocity = new Vector3(VELOCITY_X, 0f, 0f);
 		_startPosX = _itsT.position.x;
 		_currentBehaviour = BehaviourType.Default;
 		_currentAnim = U_AnimationType.None;

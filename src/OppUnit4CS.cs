@@ -78,7 +78,7 @@ public class OppUnit4CS : UnitCS
 			StopMoving();
 			if (_currentAnim != U_AnimationType.Stoped)
 			{
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
@@ -87,7 +87,7 @@ public class OppUnit4CS : UnitCS
 			BallSCS.instance.DoOwnBall(_groupId, _unitId);
 			if (_currentAnim != U_AnimationType.Sliding && _currentAnim != U_AnimationType.Stoped)
 			{
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 			}
 		}
@@ -140,9 +140,8 @@ public class OppUnit4CS : UnitCS
 			return false;
 		}
 		bool result = false;
-		// 0.36 is CATCH_RANGE squared (0.6 * 0.6) against the squared flat distance from
-		// PresetBehave.
-		if (_currSqdLenBUFront <= 0.36f)
+		// CATCH_RANGE is squared to meet the squared flat distance from PresetBehave.
+		if (_currSqdLenBUFront <= CATCH_RANGE * CATCH_RANGE)
 		{
 			if (ballPos.y > NOMAL_UNIT_RADIUS)
 			{
@@ -152,7 +151,7 @@ public class OppUnit4CS : UnitCS
 			}
 			result = true;
 			// A small negative z keeps the unit facing down the field after the catch.
-			_moveVelocity.z = -0.001f;
+			_moveVelocity.z = NOMAL_VELOCITY_DOWN_Z;
 		}
 		return result;
 	}
@@ -163,7 +162,7 @@ public class OppUnit4CS : UnitCS
 		{
 			if (_currentAnim != U_AnimationType.RightMoving)
 			{
-				_anim.Play("C_rightRun");
+				_anim.Play(C_RIGHT_MOVE);
 				_currentAnim = U_AnimationType.RightMoving;
 			}
 		}
@@ -171,13 +170,13 @@ public class OppUnit4CS : UnitCS
 		{
 			if (_currentAnim != U_AnimationType.LeftMoving)
 			{
-				_anim.Play("C_leftRun");
+				_anim.Play(C_LEFT_MOVE);
 				_currentAnim = U_AnimationType.LeftMoving;
 			}
 		}
 		else if (_currentAnim != U_AnimationType.Stoped)
 		{
-			_anim.Play("C_Anim");
+			_anim.Play(C_STAND);
 			_currentAnim = U_AnimationType.Stoped;
 		}
 	}
@@ -185,9 +184,9 @@ public class OppUnit4CS : UnitCS
 	private void BehaveReseting()
 	{
 		_itsT.forward = new Vector3(0f, 0f, -0.001f);
-		_moveVelocity = new Vector3(0f, 0f, -0.001f);
+		_moveVelocity = new Vector3(0f, 0f, NOMAL_VELOCITY_DOWN_Z);
 		_currentBehaviour = BehaviourType.Default;
-		_anim.Play("C_Anim");
+		_anim.Play(C_STAND);
 		_currentAnim = U_AnimationType.Stoped;
 	}
 
@@ -196,7 +195,7 @@ public class OppUnit4CS : UnitCS
 		_moveVelocity = Vector3.zero;
 		if (_currentBehaviour == BehaviourType.RotatingDownward)
 		{
-			_cachedForward = Vector3.RotateTowards(_cachedForward, -Vector3.forward, 10f * Time.deltaTime, 0f);
+			_cachedForward = Vector3.RotateTowards(_cachedForward, -Vector3.forward, DEFAULT_ROTATE_SPEED * Time.deltaTime, 0f);
 			_cachedForward.y = 0f;
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z <= -1f)
@@ -206,7 +205,7 @@ public class OppUnit4CS : UnitCS
 		}
 		if (_currentBehaviour == BehaviourType.RotatingUpward)
 		{
-			_cachedForward = Vector3.RotateTowards(_cachedForward, Vector3.forward, 10f * Time.deltaTime, 0f);
+			_cachedForward = Vector3.RotateTowards(_cachedForward, Vector3.forward, DEFAULT_ROTATE_SPEED * Time.deltaTime, 0f);
 			_cachedForward.y = 0f;
 			_itsT.forward = _cachedForward;
 			if (_cachedForward.z >= 1f)
@@ -228,7 +227,7 @@ public class OppUnit4CS : UnitCS
 			if (_currentBehaviour != BehaviourType.Stoped)
 			{
 				_moveVelocity = Vector3.zero;
-				_anim.Play("C_Anim");
+				_anim.Play(C_STAND);
 				_currentAnim = U_AnimationType.Stoped;
 			}
 			_currentBehaviour = BehaviourType.Stoped;
@@ -281,11 +280,11 @@ public class OppUnit4CS : UnitCS
 		}
 		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = dirX * 6f * closeness;
+			_moveVelocity.x = dirX * NOMAL_VELOCITY_X * closeness;
 		}
 		else
 		{
-			_moveVelocity.x = dirX * 6f * 0.5f * closeness;
+			_moveVelocity.x = dirX * NOMAL_VELOCITY_X * 0.5f * closeness;
 		}
 		// Keeps blocking inside x -12 to 12.
 		RestrictPosX(itsPos.x);
@@ -323,7 +322,7 @@ public class OppUnit4CS : UnitCS
 		}
 		if (diffX <= 15f && diffX >= -15f)
 		{
-			_moveVelocity.x = dirX * 6f;
+			_moveVelocity.x = dirX * NOMAL_VELOCITY_X;
 		}
 		else
 		{
