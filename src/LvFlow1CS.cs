@@ -100,20 +100,20 @@ public class LvFlow1CS : LvFlowCS
 		if (ballPosZ + TO_BE_KEPT_MIN_DIST_BALL_AND_LATEST_SPAWN > genPosZ)
 		{
 			float minGenPosZBehindTheBall = ballPosZ + TO_BE_KEPT_MIN_DIST_BALL_AND_LATEST_SPAWN;
-			float nDelta = Mathf.Round((minGenPosZBehindTheBall - genPosZ) / 1.0f);
+			float nDelta = Mathf.Round((minGenPosZBehindTheBall - genPosZ) / MIN_DIST_BETWEEN_UNIT);
 			
-			genPosZ += (nDelta + 1) * 1.0f;
+			genPosZ += (nDelta + 1) * MIN_DIST_BETWEEN_UNIT;
 		}
 		
 		// Keep lines out of the band around the current goal post, from 7.12 before to 10.68 after
 		// it, by moving them one unit past its far edge.
 		if (genPosZ >= (_currGoalPostPosZ - 7.12f) && genPosZ < (_currGoalPostPosZ + 10.68f))
-			genPosZ = _currGoalPostPosZ + 10.68f + 1.0f;
+			genPosZ = _currGoalPostPosZ + 10.68f + MIN_DIST_BETWEEN_UNIT;
 			
 		// The same band check for the next goal post; it runs after the first, so a line pushed
 		// past the current post is still checked here.
 		if (genPosZ >= (_nextGoalPostPosZ - 7.12f) && genPosZ < (_nextGoalPostPosZ + 10.68f))
-			genPosZ = _nextGoalPostPosZ + 10.68f + 1.0f;
+			genPosZ = _nextGoalPostPosZ + 10.68f + MIN_DIST_BETWEEN_UNIT;
 		
 		// Masking with Bin_1x20_0x4 drops the low nibble, so every variant of a group (s1..s9,
 		// LOpp1, RsBlock...) matches its group's base case.
@@ -123,7 +123,7 @@ public class LvFlow1CS : LvFlowCS
 			// For spacers the low nibble is the gap in units: s5 moves the next line 5 units past
 			// this point, plus the 1 unit added in SetNextGenLine.
 			newLine &= GLine.xxxx;
-			SetNextGenLine(genPosZ + 1.0f * (int)newLine);
+			SetNextGenLine(genPosZ + MIN_DIST_BETWEEN_UNIT * (int)newLine);
 			break;
 		case GLine.Players:
 			GenPlayerUnit(genPosZ);
@@ -184,6 +184,6 @@ public class LvFlow1CS : LvFlowCS
 			_indexGLine = 0;
 
 		// Each line sits at least MIN_DIST_BETWEEN_UNIT (1 unit) past the one before.
-		_nextGenLinePosZ = genedPosZ + 1.0f;
+		_nextGenLinePosZ = genedPosZ + MIN_DIST_BETWEEN_UNIT;
 	}
 }

@@ -105,20 +105,20 @@ public class LvFlow2CS : LvFlowCS
 		if (ballPosZ + TO_BE_KEPT_MIN_DIST_BALL_AND_LATEST_SPAWN > genPosZ)
 		{
 			float minGenPosZBehindTheBall = ballPosZ + TO_BE_KEPT_MIN_DIST_BALL_AND_LATEST_SPAWN;
-			float nDelta = Mathf.Round((minGenPosZBehindTheBall - genPosZ) / 1.0f);
+			float nDelta = Mathf.Round((minGenPosZBehindTheBall - genPosZ) / MIN_DIST_BETWEEN_UNIT);
 			
-			genPosZ += (nDelta + 1) * 1.0f;
+			genPosZ += (nDelta + 1) * MIN_DIST_BETWEEN_UNIT;
 		}
 		
 		// In this level the band kept clear is symmetric, 10.68 on each side of the current goal
 		// post, which is wider than in LvFlow1CS.
 		if (genPosZ >= (_currGoalPostPosZ - 10.68f) && genPosZ < (_currGoalPostPosZ + 10.68f))
-			genPosZ = _currGoalPostPosZ + 10.68f + 1.0f;
+			genPosZ = _currGoalPostPosZ + 10.68f + MIN_DIST_BETWEEN_UNIT;
 			
 		// The same band check for the next goal post; it runs after the first, so a line pushed
 		// past the current post is still checked here.
 		if (genPosZ >= (_nextGoalPostPosZ - 10.68f) && genPosZ < (_nextGoalPostPosZ + 10.68f))
-			genPosZ = _nextGoalPostPosZ + 10.68f + 1.0f;
+			genPosZ = _nextGoalPostPosZ + 10.68f + MIN_DIST_BETWEEN_UNIT;
 		
 		// Masking with Bin_1x20_0x4 drops the low nibble, so every variant of a group matches its
 		// group's base case.
@@ -128,7 +128,7 @@ public class LvFlow2CS : LvFlowCS
 			// For spacers the low nibble is the gap in units: s7 moves the next line 7 units past
 			// this point, plus the 1 unit added in SetNextGenLine.
 			newLine &= GLine.xxxx;
-			SetNextGenLine(genPosZ + 1.0f * (int)newLine);
+			SetNextGenLine(genPosZ + MIN_DIST_BETWEEN_UNIT * (int)newLine);
 			break;
 		case GLine.Players:
 			GenPlayerUnit(genPosZ);
@@ -188,6 +188,6 @@ public class LvFlow2CS : LvFlowCS
 		if (_indexGLine >= GLINE_LEN)
 			_indexGLine = 0;
 
-		_nextGenLinePosZ = genedPosZ + 1.0f;
+		_nextGenLinePosZ = genedPosZ + MIN_DIST_BETWEEN_UNIT;
 	}
 }

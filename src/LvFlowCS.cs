@@ -143,7 +143,7 @@ public abstract class LvFlowCS : MonoBehaviour
 		float offset	= 5.0f;
 		float posX		= 0.0f;
 		// Example: with offset 5, the row starts in [-8, 2), so three units 2 apart end by x = 6.
-		posX = UnityEngine.Random.Range(-13.0f + offset, FEILD_HALF_WIDTH - offset - count * minGap);
+		posX = UnityEngine.Random.Range(-FEILD_HALF_WIDTH + offset, FEILD_HALF_WIDTH - offset - count * minGap);
 		
 		float	firstPosX = posX;
 		bool	isSignPosted = false;
@@ -208,7 +208,7 @@ public abstract class LvFlowCS : MonoBehaviour
 			break;
 		case GLine.RsBlock:
 			maxCount	= UnityEngine.Random.Range(1, 4);
-			posX = -13.0f + minGap * 0.5f + 0.2f;
+			posX = -FEILD_HALF_WIDTH + minGap * 0.5f + 0.2f;
 			break;
 		case GLine.LlBlock:
 			maxCount	= UnityEngine.Random.Range(4, 6);
@@ -216,7 +216,7 @@ public abstract class LvFlowCS : MonoBehaviour
 			break;
 		case GLine.RlBlock:
 			maxCount	= UnityEngine.Random.Range(4, 6);
-			posX = -13.0f + minGap * 0.5f + 0.2f;
+			posX = -FEILD_HALF_WIDTH + minGap * 0.5f + 0.2f;
 			break;
 		}
 

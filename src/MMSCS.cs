@@ -688,8 +688,8 @@ public class MMSCS : MonoBehaviour
     {
         int receiveUnitIndex = _indicatedUnitIndex;
         
-        float sqrMinLenBUFront = 4 * 4;
-        float sqrMaxLenBUFront = 35 * 35;
+        float sqrMinLenBUFront = LvFlowCS.LIMIT_MIN_PASS_DIST_Z * LvFlowCS.LIMIT_MIN_PASS_DIST_Z;
+        float sqrMaxLenBUFront = LvFlowCS.LIMIT_MAX_PASS_DIST_Z * LvFlowCS.LIMIT_MAX_PASS_DIST_Z;
 
         Vector3 dist = trailDestPos - fromPos;
         float sqrLen1 = (dist.x * dist.x) + (dist.z * dist.z);

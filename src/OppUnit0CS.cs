@@ -383,11 +383,11 @@ public class OppUnit0CS : UnitCS {
 	IEnumerator ProcessLeap(){
 		
 		//ani 77 frame - 37 - 56 - 75
-		yield return new WaitForSeconds(0.296f);
+		yield return new WaitForSeconds(ANIM_LEAP_TIME * 0.4f);
 		
 		if( _currentBehaviour == BehaviourType.Leaping ) _moveVelocity *= 0.45f;
 		
-		yield return new WaitForSeconds(0.44400004f);
+		yield return new WaitForSeconds(ANIM_LEAP_TIME * 0.6f);
 		
 		if( _currentBehaviour == BehaviourType.Leaping ){
 			

@@ -515,7 +515,7 @@ public class OppUnit1CS : UnitCS
 	{
 		Vector3 position = _itsT.position;
 		position += _cachedForward * 0.6f;
-		position.y = 0f + BallSCS.instance.itsRadius;
+		position.y = LvFlowCS.GROUND_POS_Y + BallSCS.instance.itsRadius;
 		return position;
 	}
 }

@@ -62,7 +62,7 @@ public class OppUnit2CS : UnitCS
 	{
 		Vector3 position = _itsT.position;
 		position += new Vector3(0f, 0f, -0.5f);
-		position.y = 0f + BallSCS.instance.itsRadius;
+		position.y = LvFlowCS.GROUND_POS_Y + BallSCS.instance.itsRadius;
 		return position;
 	}
 }

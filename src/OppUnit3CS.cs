@@ -167,7 +167,7 @@ public class OppUnit3CS : UnitCS
 	{
 		Vector3 position = _itsT.position;
 		position += new Vector3(0f, 0f, -0.9f);
-		position.y = 0f + BallSCS.instance.itsRadius;
+		position.y = LvFlowCS.GROUND_POS_Y + BallSCS.instance.itsRadius;
 		// Ball x is kept so the ball stays in line where it met the unit.
 		position.x = BallSCS.instance.currentPos.x;
 		return position;

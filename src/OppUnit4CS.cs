@@ -392,7 +392,7 @@ public class OppUnit4CS : UnitCS
 	{
 		Vector3 position = _itsT.position;
 		position += _cachedForward * 0.6f;
-		position.y = 0f + BallSCS.instance.itsRadius;
+		position.y = LvFlowCS.GROUND_POS_Y + BallSCS.instance.itsRadius;
 		return position;
 	}
 }

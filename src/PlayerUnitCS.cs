@@ -326,10 +326,10 @@ public class PlayerUnitCS : UnitCS
 	{
 		float uPosX = _itsT.position.x;
 		
-		if ((uPosX <= -13.0f + BallSCS.instance.itsRadius) && (_moveVelocity.x <= 0.0f)) {
+		if ((uPosX <= -LvFlowCS.FEILD_HALF_WIDTH + BallSCS.instance.itsRadius) && (_moveVelocity.x <= 0.0f)) {
 			_moveVelocity.x = 0.0f;
 		}
-		if ((uPosX >= 13.0f - BallSCS.instance.itsRadius) && (_moveVelocity.x >= 0.0f)) {
+		if ((uPosX >= LvFlowCS.FEILD_HALF_WIDTH - BallSCS.instance.itsRadius) && (_moveVelocity.x >= 0.0f)) {
 			_moveVelocity.x = 0.0f;
 		}
 	}
@@ -737,7 +737,7 @@ public class PlayerUnitCS : UnitCS
 		cdPos.x += _ballLetPosX;
 		// Height is always ball radius above y 0, so the carried ball rests on the ground whatever
 		// the unit's height.
-		cdPos.y = 0.0f + BallSCS.instance.itsRadius;
+		cdPos.y = LvFlowCS.GROUND_POS_Y + BallSCS.instance.itsRadius;
 		return cdPos;
 	}
 }
