@@ -107,7 +107,7 @@ public abstract class LvFlowCS : MonoBehaviour
 			roleType	= UnitCS.RoleType.RightAttacker;
 			break;
 		}
-		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp1, new Vector3(posX, 0.55f, posZ), roleType);
+		MMSCS.instance.ActivateUnit(UnitGroupType.Opp1, new Vector3(posX, 0.55f, posZ), roleType);
 	}
 	
 	protected void GenOpp2Unit(float posZ) {
@@ -130,10 +130,10 @@ public abstract class LvFlowCS : MonoBehaviour
 		}
 		
 		if (isSignPosted) {
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.None);
+			MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.None);
 			// posX has already stepped one gap past the last unit, so subtracting minGap puts the
 			// sign at the last unit's edge.
-			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.ReverseXScale);
+			MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.ReverseXScale);
 		}
 	}
 	
@@ -159,8 +159,8 @@ public abstract class LvFlowCS : MonoBehaviour
 		
 		if (isSignPosted) {
 			// The signs sit 5 units beyond each end of the row.
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - offset - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.None);
-			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX + offset - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.ReverseXScale);
+			MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(firstPosX - offset - INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.None);
+			MMSCS.instance.ActivateUnit(UnitGroupType.LineSign, new Vector3(posX + offset - minGap + INFINITE_LINE_OFFSET, -0.05f, posZ), UnitCS.RoleType.ReverseXScale);
 		}
 	}
 	
@@ -177,7 +177,7 @@ public abstract class LvFlowCS : MonoBehaviour
 			roleType	= UnitCS.RoleType.RightAttacker;
 			break;
 		}
-		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp4, new Vector3(posX, 0.55f, posZ), roleType);
+		MMSCS.instance.ActivateUnit(UnitGroupType.Opp4, new Vector3(posX, 0.55f, posZ), roleType);
 	}
 
 	protected void GenPlayerUnit(float posZ) {
@@ -188,7 +188,7 @@ public abstract class LvFlowCS : MonoBehaviour
 		// The zone under the teammate is placed only when the teammate itself was activated.
 		if (idxActivated >= 0) {
 			pos.y = 0.001f;
-			idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone0, pos, UnitCS.RoleType.Nomal);
+			MMSCS.instance.ActivateUnit(UnitGroupType.SpZone0, pos, UnitCS.RoleType.Nomal);
 		}
 	}
 
@@ -221,14 +221,14 @@ public abstract class LvFlowCS : MonoBehaviour
 		}
 
 		for (int i = 0; i < maxCount; i++) {
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Block2, new Vector3(posX, UNIT_LAY_POS_Y, posZ), UnitCS.RoleType.None);
+			MMSCS.instance.ActivateUnit(UnitGroupType.Block2, new Vector3(posX, UNIT_LAY_POS_Y, posZ), UnitCS.RoleType.None);
 			posX += minGap;
 		}
 	}
 	
 	protected void GenSpZone(float posZ) {
-		int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(-6.5f, 0.001f, posZ), UnitCS.RoleType.None);
-		idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(6.5f, 0.001f, posZ), UnitCS.RoleType.None);
+		MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(-6.5f, 0.001f, posZ), UnitCS.RoleType.None);
+		MMSCS.instance.ActivateUnit(UnitGroupType.SpZone1, new Vector3(6.5f, 0.001f, posZ), UnitCS.RoleType.None);
 	}
 	
 
@@ -249,7 +249,7 @@ public abstract class LvFlowCS : MonoBehaviour
 			float tmpPos = _nextGoalPostPosZ;
 			_currGoalPostPosZ	= tmpPos;
 			MMSCS.instance.ResetGoalPost(new Vector3(0.0f, 0.01f, tmpPos));
-			int idxActivated = MMSCS.instance.ActivateUnit(UnitGroupType.Opp0, new Vector3(0.0f, 0.5f, tmpPos - 2.0f), UnitCS.RoleType.None);
+			MMSCS.instance.ActivateUnit(UnitGroupType.Opp0, new Vector3(0.0f, OppUnit0CS.OPP0_LAY_POS_Y, tmpPos - 2.0f), UnitCS.RoleType.None);
 			
 			_nextGoalPostPosZ	= tmpPos + _distZBetweenGoalPost;
 			_distZBetweenGoalPost += DELTA_DIST_Z_BTWEEN_GOALPOSTS;

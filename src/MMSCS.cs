@@ -698,7 +698,7 @@ public class MMSCS : MonoBehaviour
         sqrLen1 *= 0.4f;
 
         int j, i = _playerGroupNo;
-        int len = (int)_unitGOsMax[i];
+        int len = _unitGOsMax[i];
         
         for (j=0; j<len; j++)
         {
@@ -760,7 +760,7 @@ public class MMSCS : MonoBehaviour
         float move = -1;
 
         int groupIndex = 9;
-        int len = (int)_unitGOsMax[groupIndex];
+        int len = _unitGOsMax[groupIndex];
         int i = 0;
         for (i = 0; i < len; i++)
         {
@@ -783,7 +783,7 @@ public class MMSCS : MonoBehaviour
         float move = -1;
 
         int groupIndex = 10;
-        int len = (int)_unitGOsMax[groupIndex];
+        int len = _unitGOsMax[groupIndex];
         int i = 0;
         for (i = 0; i < len; i++)
         {
@@ -809,7 +809,7 @@ public class MMSCS : MonoBehaviour
     {
         int index = -1;
         int groupIndex = (int)groupId;
-        int len = (int)_unitGOsMax[groupIndex];
+        int len = _unitGOsMax[groupIndex];
         int i = 0;
         float deltaMax = 0;
         for (i = 0; i < len; i++)
@@ -835,7 +835,7 @@ public class MMSCS : MonoBehaviour
     {
         int index = -1;
         int groupIndex = (int)groupId;
-        int len = (int)_unitGOsMax[groupIndex];
+        int len = _unitGOsMax[groupIndex];
         int i = 0;
 
         for (i = 0; i < len; i++)
@@ -865,7 +865,7 @@ public class MMSCS : MonoBehaviour
     {
         int index = -1;
         int groupIndex = (int)groupId;
-        int len = (int)_unitGOsMax[groupIndex];
+        int len = _unitGOsMax[groupIndex];
         int i = 0;
         
         for (i = 0; i < len; i++)

@@ -107,7 +107,7 @@ public class MainSceneCS : MonoBehaviour
         _isBtned = true;
         // The flag is released after a second, so these buttons can be pressed again; the play
         // buttons never release it because they leave the scene.
-        base.Invoke("ReSetBtn", 1f);
+        Invoke("ReSetBtn", 1f);
         KGlobal.instance.ShowLeaderBoard();
     }
 
@@ -120,7 +120,7 @@ public class MainSceneCS : MonoBehaviour
         if (_isBtned)
             return;
         _isBtned = true;
-        base.Invoke("ReSetBtn", 1f);
+        Invoke("ReSetBtn", 1f);
         UniRate.Instance.RateIfNetworkAvailable();
     }
 
