@@ -495,10 +495,10 @@ public class PlayerUnitCS : UnitCS
 			
 			// Random.Range with int arguments excludes the upper bound, so the values are 0 to 2,
 			// one per kick sound.
-			int num = Random.Range (0, 3);
-			if (num == 0) {
+			int kickSoundNo = Random.Range (0, 3);
+			if (kickSoundNo == 0) {
 				SoundManager.instance.SoundBallKick03 ();
-			} else if (num == 1) {
+			} else if (kickSoundNo == 1) {
 				SoundManager.instance.SoundBallKick02 ();
 			} else {
 				SoundManager.instance.SoundBallKick01 ();
