@@ -18,7 +18,6 @@ using UnityEngine.UI;
 public static class Program
 {
 	static Vector2 s_touch;
-	static bool s_held;
 
 	public static int Main(string[] args)
 	{
@@ -66,12 +65,10 @@ public static class Program
 		case "press":
 		case "drag":
 			s_touch = new Vector2(Number(words[1]), Number(words[2]));
-			s_held = true;
 			Input.SetMouse(true, s_touch);
 			Headless.Step();
 			break;
 		case "release":
-			s_held = false;
 			Input.SetMouse(false, s_touch);
 			Headless.Step();
 			break;
